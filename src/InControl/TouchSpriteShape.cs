@@ -1,0 +1,11 @@
+namespace InControl
+{
+	/// <summary>
+	/// Oval is zero, so it is the default shape.
+	/// </summary>
+	public enum TouchSpriteShape
+	{
+		Oval,
+		Rectangle
+	}
+}
