@@ -234,12 +234,10 @@ public class GridLogic : MonoBehaviour {
     public int CurrentStep {
         get { return m_CurrentStep; }
         set {
-            // Once m_CurrentStep is 0 every later assignment returns here, including the reload
-            // that DenyMove triggers from Update.
-            if (m_CurrentStep == 0) {
+            // There is no step below 0; callers such as GUICallbacks leave that bound to this setter.
+            if (value < 0) {
                 return; // retardation prevented
             }
-            Color c = GameObject.Find("GameCamera").GetComponent<GameCameraMovement>().GetCurColor();
             m_SpawningFood.Clear();
             m_LastResolve.Clear();
 
@@ -294,10 +292,8 @@ public class GridLogic : MonoBehaviour {
             // The stored hash becomes the baseline, so the next SaveBoard only records a new step
             // if the board differs from the step just loaded.
             m_LastHash = read.ReadBytes(Murmur3.READ_SIZE);
-            // The camera colour captured before the load is put back, so stepping changes pieces
-            // but not the current colour; the colour read from the stream is only consumed to
-            // advance past it.
-            GameObject.Find("GameCamera").GetComponent<GameCameraMovement>().SetCurColor(c);
+            // The colour of the bird selected at the loaded step, read from the stream, is put back.
+            GameObject.Find("GameCamera").GetComponent<GameCameraMovement>().SetCurColor(oldcol);
             if (FinnishedLoad != null) {
                 FinnishedLoad();
             }

@@ -10,14 +10,13 @@ public class LevelNode : MonoBehaviour
 
 	private LevelState m_State;
 	/// <summary>
-	/// The setter writes the save state but leaves the local state as Unlocked, so the getter does
-	/// not return the value just set.
+	/// The setter keeps the value and writes it to the save state.
 	/// </summary>
 	public LevelState CurrentLevelState
 	{ 
 		set 
 		{
-			m_State = LevelState.Unlocked;
+			m_State = value;
 			SaveStateManager.Instance().SetState(m_Level, value);
 		}
 		
@@ -50,7 +49,7 @@ public class LevelNode : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		m_State = LevelState.Unlocked;
+		m_State = SaveStateManager.Instance().GetState(m_Level);
 
         // Levels not in the build, or full-only levels on the limited edition, are hidden and
         // skipped by later passes.
