@@ -31,11 +31,15 @@ public static class LevelScenes
             "######.#####",
             "#....@...G.#",
             "############" } },
+        // Right of bird a's room, bird b's: a box chain against a wall, a spike shaft, a drop, a portal whose far end
+        // (top left) has no room for a bird coming from the left, and a pit over the death line.
         { "Start_03", new[] {
-            "##########",
-            "#........#",
-            "#aaA.___.#",
-            "##########" } },
+            "##########################",
+            "##########@..............#",
+            "##########bbB%%.#.#......#",
+            "#........########.#......#",
+            "#aaA.___.########^#...@..#",
+            "#######################..#" } },
     };
 
     /// <summary>Flattened prefab name (the object's name in a saved step) to its Resources path, as in prefabs.bin.</summary>
@@ -218,7 +222,8 @@ public static class LevelScenes
         eye.rightEyeJoint = Go("EyeJoint", head.transform, 0.1f, 0.1f).transform;
         eye.materialName = "SnakeBodyMat";
 
-        s_Bird = Prefab("Bird", typeof(DynamicOccupier));
+        s_Bird = Prefab("Bird", typeof(DynamicOccupier), typeof(TransformSaver));
+        s_Bird.GetComponent<DynamicOccupier>().m_Pushable = true; // birds push each other; a loaded step puts them back at their cells
         Snake snake = s_Bird.AddComponent<Snake>();
         snake.m_Head = head;
         snake.m_Body = Part("BirdBody", PartFolders[1]);
@@ -438,7 +443,7 @@ public static class LevelScenes
         m.m_UndoFailed = Fx("UndoFailedFX");
         m.m_UndoSucceeded = Fx("UndoSucceededFX");
         m.m_RestartLevel = Fx("RestartFX");
-        m.m_GoalPointer = Prefab("GoalPointer");
+        m.m_GoalPointer = Prefab("GoalPointer", typeof(GoalPointerArt));
         ScreenTransitionHandler sth = go.AddComponent<ScreenTransitionHandler>();
         sth.cloudPrefabLL = Prefab("CloudLL");
         sth.cloudPrefabUL = Prefab("CloudUL");
@@ -454,7 +459,7 @@ public static class LevelScenes
 
     /// <summary>
     /// GameUIRoot (GUICallbacks, undo effect) holding GameUIRootJr (undo effect) with the Container of the level
-    /// buttons (the undo effect goes under "Undo"), and the inactive SettingsOverlay.
+    /// buttons (the undo effect goes under "Undo"), and the inactive SettingsOverlay with the grid toggle.
     /// </summary>
     static void Gui()
     {
@@ -470,7 +475,18 @@ public static class LevelScenes
         Button("Redo", container, gui, "Redo");
         Button("Restart", container, gui, "Restart");
         Button("BackToMap", container, gui, "BackToMap");
-        Go("SettingsOverlay", root.transform).SetActive(false);
+        GameObject overlay = Go("SettingsOverlay", root.transform);
+        overlay.SetActive(false);
+        // SettingsButton opens the overlay with the grid toggle (GridPainter on the root draws the grid), Close shuts it.
+        Go("SettingsButton", container).AddComponent<UIButton>().onClick.Add(new EventDelegate(() =>
+            { container.gameObject.SetActive(false); overlay.SetActive(true); gui.GUIVisibleChanged(); }));
+        Go("Close", overlay.transform).AddComponent<UIButton>().onClick.Add(new EventDelegate(() =>
+            { overlay.SetActive(false); container.gameObject.SetActive(true); gui.GUIVisibleChanged(); }));
+        GridPainter painter = root.AddComponent<GridPainter>();
+        painter.m_Mat = new Material(Shader.Find("Unlit"));
+        UIToggle grid = Go("ToggleGrid", overlay.transform).AddComponent<UIToggle>();
+        grid.onChange.Add(new EventDelegate(gui, "GridPaintChanged"));
+        grid.onChange.Add(new EventDelegate(painter, "CheckBoxChanged"));
     }
 
     /// <summary>
@@ -516,5 +532,16 @@ public static class LevelScenes
         area.m_Point = at;
         area.m_HalfWidth = new Vector3(3.5f, 1.5f, 1f);
         Hint("GoalHint", area.transform, at.x, at.y + 1f);
+    }
+}
+
+/// <summary>The goal arrow's blank art: shown or hidden by the camera's Visible message.</summary>
+public class GoalPointerArt : MonoBehaviour
+{
+    public bool m_Shown;
+
+    void Visible(bool a_Shown)
+    {
+        m_Shown = a_Shown;
     }
 }

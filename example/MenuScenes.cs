@@ -281,7 +281,7 @@ public static class MenuScenes
     static void Title()
     {
         Root("Bounds").AddComponent<BoxCollider>().size = new Vector3(40f, 20f, 1f);
-        Root("Logo").AddComponent<BoxCollider>().size = new Vector3(12f, 4f, 1f);
+        Root("Logo").AddComponent<BoxCollider>().size = new Vector3(16f, 4f, 1f);
         GameObject cam = GameCamera(5f, true);
         cam.AddComponent<TitleScreenCamera>();
         TitleScreenSaver saver = Root("TitleScreenSaver").AddComponent<TitleScreenSaver>();

@@ -33,6 +33,19 @@ public static class Picture
             Vector3 at = cam.transform.position;
             sb.Append(string.Format(CultureInfo.InvariantCulture, "camera {0:0.00} {1:0.00} size {2:0.00}\n", at.x, at.y, cam.orthographicSize));
         }
+        foreach (GoalPointerArt arrow in Object.FindObjectsOfType<GoalPointerArt>())
+        {
+            if (arrow.m_Shown)
+            {
+                Vector3 p = arrow.transform.position;
+                sb.Append(string.Format(CultureInfo.InvariantCulture, "goal arrow {0:0.00} {1:0.00} angle {2:0}\n", p.x, p.y, arrow.transform.eulerAngles.z));
+            }
+        }
+        List<string> hints = LevelScenes.VisibleHints();
+        if (hints.Count > 0)
+        {
+            sb.Append("hints: ").Append(string.Join(" ", hints)).Append('\n');
+        }
         List<string> buttons = new List<string>();
         foreach (UIButton b in Object.FindObjectsOfType<UIButton>())
         {
@@ -62,7 +75,62 @@ public static class Picture
         {
             Text(sb, "text", m.gameObject, m.text);
         }
+        Settings(sb);
         return sb.ToString();
+    }
+
+    /// <summary>
+    /// What the menus change that no widget shows: the selected widget, the muted sound, the screen
+    /// (while a settings overlay is open), the grid overlay, and the transition clouds while they show.
+    /// </summary>
+    static void Settings(StringBuilder a_Sb)
+    {
+        GameObject selected = UICamera.selectedObject;
+        if (selected != null && selected.activeInHierarchy)
+        {
+            UILabel label = selected.GetComponentInChildren<UILabel>();
+            Text(a_Sb, "selected", selected, label != null && label.text.Length > 0 ? label.text : selected.name);
+        }
+        List<string> muted = new List<string>(DarkTonic.MasterAudio.MasterAudio.MutedPlaylists);
+        muted.AddRange(DarkTonic.MasterAudio.MasterAudio.MutedBuses);
+        if (muted.Count > 0)
+        {
+            a_Sb.Append("muted: ").Append(string.Join(", ", muted)).Append('\n');
+        }
+        if (GameObject.Find("SettingsOverlay") != null)
+        {
+            a_Sb.Append(string.Format("screen {0}x{1} {2}  antialiasing {3}  quality {4}\n", Screen.width, Screen.height,
+                Screen.fullScreen ? "fullscreen" : "window", QualitySettings.antiAliasing, QualitySettings.names[QualitySettings.GetQualityLevel()]));
+        }
+        TitleScreenCamera title = Object.FindObjectOfType<TitleScreenCamera>();
+        if (title != null && title.logo != null)
+        {
+            Transform logo = title.logo.transform;
+            a_Sb.Append(string.Format(CultureInfo.InvariantCulture, "logo at {0:0.00} {1:0.00} scale {2:0.00}\n", logo.position.x, logo.position.y, logo.localScale.x));
+        }
+        GameObject grid = GameObject.Find("Grid");
+        if (grid != null && grid.GetComponent<MeshFilter>() != null)
+        {
+            a_Sb.Append("grid overlay: ").Append(grid.GetComponent<MeshFilter>().sharedMesh.triangles.Length / 6).Append(" lines\n");
+        }
+        GameObject cloud = GameObject.Find("CloudUL(Clone)");
+        if (cloud != null && Camera.main != null)
+        {
+            Vector2 d = cloud.transform.position - Camera.main.transform.position;
+            a_Sb.Append(string.Format(CultureInfo.InvariantCulture, "clouds {0:0.00} from the centre\n", d.magnitude));
+        }
+        CreditsTimingCoordinator fx = Object.FindObjectOfType<CreditsTimingCoordinator>();
+        if (fx != null)
+        {
+            // The credits: the height of each shown entry, the firework trails flying and whether the hidden effects show.
+            a_Sb.Append("credits at");
+            foreach (CreditsTextMeshEntry e in Object.FindObjectsOfType<CreditsTextMeshEntry>())
+            {
+                a_Sb.Append(string.Format(CultureInfo.InvariantCulture, " {0} {1:0.00}", e.name, e.transform.position.y));
+            }
+            int trails = Object.FindObjectsOfType<LevelDoneRocketTrailMovement>().Length;
+            a_Sb.Append("  fireworks ").Append(trails).Append("  effects ").Append(fx.GetComponentsInChildren<ParticleSystem>().Length > 0 ? "on" : "off").Append('\n');
+        }
     }
 
     static void Text(StringBuilder a_Sb, string a_Kind, GameObject a_GO, string a_Text)
@@ -180,7 +248,33 @@ public static class Picture
         {
             Point2DI at = new Point2DI(node.transform.localPosition);
             a_Sb.Append(at.Equals(selected) ? "> " : "  ").Append(node.Level).Append(' ').Append(node.CurrentLevelState)
-                .Append(" (").Append(at.X).Append(',').Append(at.Y).Append(")\n");
+                .Append(" (").Append(at.X).Append(',').Append(at.Y).Append(')');
+            // The prefabs the node shows, each with its number mesh if it has one.
+            foreach (Transform shown in node.transform)
+            {
+                if (shown.name.EndsWith("(Clone)"))
+                {
+                    a_Sb.Append(' ').Append(shown.name.Replace("(Clone)", ""));
+                    if (shown.Find("levelnode_root/levelnode_body/Number(Clone)") != null)
+                    {
+                        a_Sb.Append(" #").Append(node.m_Number);
+                    }
+                }
+            }
+            // The final level's animator flags that LastLevelUnlock has set.
+            LastLevelUnlock last = node.GetComponent<LastLevelUnlock>();
+            if (last != null)
+            {
+                Animator anim = node.transform.GetChild(0).GetComponent<Animator>();
+                List<string> flags = new List<string> { "allSkip", "allCompleted" };
+                for (int i = 1; i <= last.m_Levels.Count; ++i)
+                {
+                    flags.Add(i + "Skip");
+                    flags.Add(i + "Done");
+                }
+                a_Sb.Append(" flags:").Append(string.Join(",", flags.FindAll(f => anim.GetBool(f))));
+            }
+            a_Sb.Append('\n');
         }
     }
 }

@@ -74,6 +74,7 @@ public static class Program
         { "wait", (1, "n") }, { "key", (1, "wn") }, { "mouse", (2, "nn") }, { "click", (2, "nn") },
         { "drag", (4, "nnnnwn") }, { "scroll", (1, "n") }, { "tap", (2, "nn") }, { "swipe", (4, "nnnn") },
         { "pinch", (4, "nnnnnn") }, { "toggle", (1, "w") }, { "pick", (2, "ww") }, { "send", (2, "ww") },
+        { "load", (1, "w") },
     };
 
     /// <summary>
@@ -95,6 +96,10 @@ public static class Program
             {
                 return "not a number: " + a[i];
             }
+        }
+        if (a[0] == "load" && !Application.CanStreamedLevelBeLoaded(a[1]))
+        {
+            return "no scene named " + a[1];
         }
         if (a[0] == "toggle" || a[0] == "pick" || a[0] == "send")
         {
@@ -185,6 +190,9 @@ public static class Program
                 break;
             case "pick":
                 GameObject.Find(a[1]).GetComponent<UIPopupList>().value = string.Join(" ", a, 2, a.Length - 2);
+                break;
+            case "load":
+                Application.LoadLevel(a[1]);
                 break;
             case "send":
                 if (a.Length > 3)

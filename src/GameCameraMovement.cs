@@ -137,6 +137,9 @@ public class GameCameraMovement : CameraMovementBase {
         if(m_CurSnake!=null) {
             m_CurSnake.GetComponent<Snake>().m_DropControls-=ResetSnake;
             m_CurSnake.GetComponent<Snake>().LostSelected(); // made sure the outline does not wander around into infinity
+            if(SwappedBird!=null) {
+                SwappedBird(); // a selected bird gives way to another
+            }
         }
         m_CurSnake = a_Snake; // if it is the same colour nothing happens in terms of UI. if
         if(m_CurSnake!=null) {

@@ -11,6 +11,12 @@ public class InControlNGUIMapping : MonoBehaviour
     // One press acts once, even when the newly selected item has its own mapping.
     static int ms_HandledFrame = -1;
 
+    // The key that ended a remap and enabled this again does not also act on the menu.
+    void OnEnable()
+    {
+        ms_HandledFrame = Time.frameCount;
+    }
+
     void Update()
     {
         GameObject l_Selected = UICamera.selectedObject;

@@ -55,8 +55,8 @@ public class MappedInput : PlayerActionSet
         ListenOptions.AllowDuplicateBindingsPerSet = true;
         ListenOptions.RejectRedundantBindings = true;
         ListenOptions.MaxAllowedBindings = 3;
-        // A rejected binding is removed from the action and listening stops, so the action keeps
-        // its earlier bindings.
+        // A rejected binding (a key the action already has) is removed from the action and
+        // listening stops; the action keeps its other bindings.
         ListenOptions.OnBindingRejected = (PlayerAction playerAction, BindingSource binding, BindingSourceRejectionType rejectionType ) =>
 			{
                 Utility.Log("Reject: " + rejectionType.ToString() + " " + binding.Name +" "+ ( playerAction.FindBinding( binding ) != null ) );
@@ -81,10 +81,10 @@ public class MappedInput : PlayerActionSet
                 return true;
             };
 		
+        // The defaults first, so a mappings file that cannot be read leaves them in place.
+        LoadBindingsFromFile(DefFile);
         if (PlatformSpecific.File.Exists(MappingsFile))
         { LoadBindingsFromFile(MappingsFile); }
-        else
-        { LoadBindingsFromFile(DefFile); }
 		
         foreach (var v in m_AllActions)
         {

@@ -27,13 +27,18 @@ public static class Utility
     }
 
     /// <summary>
-    /// The first T below a_Parent, depth first in child order; null if there is none.
+    /// The first T below a_Parent on an active child, depth first in child order; null if there is
+    /// none. Inactive children are skipped, as a removed object waiting for its destruction is.
     /// </summary>
     public static T FindChildWithScript<T>(Transform a_Parent) where T : Component
     {
         for (int i = 0; i < a_Parent.childCount; ++i)
         {
             Transform l_Child = a_Parent.GetChild(i);
+            if (!l_Child.gameObject.activeSelf)
+            {
+                continue;
+            }
             T l_Found = l_Child.GetComponent<T>();
             if (l_Found == null)
             {

@@ -300,8 +300,13 @@ namespace UnityEngine
 
         public Vector4 GetVector(string name)
         {
-            object v = Get(name);
-            return v is Vector4 ? (Vector4)v : Vector4.zero;
+            return GetVector(Shader.PropertyToID(name));
+        }
+
+        public Vector4 GetVector(int nameID)
+        {
+            int i = m_Ids.IndexOf(nameID);
+            return i >= 0 && m_Values[i] is Vector4 ? (Vector4)m_Values[i] : Vector4.zero;
         }
 
         public void SetFloat(string name, float value)
