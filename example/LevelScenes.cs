@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static SceneKit;
 
 public static class LevelScenes
 {
@@ -54,8 +55,6 @@ public static class LevelScenes
     static readonly Color[] s_Colors = { new Color(1f, 0.3f, 0.2f, 1f), new Color(0.2f, 0.5f, 1f, 1f), new Color(0.3f, 0.9f, 0.3f, 1f),
         new Color(1f, 0.8f, 0.1f, 1f), new Color(0.7f, 0.3f, 0.9f, 1f), new Color(0.9f, 0.5f, 0.7f, 1f) };
 
-    static readonly List<GameObject> s_Roots = new List<GameObject>();
-    static Transform s_Prefabs;
     static GameObject s_Bird, s_Fruit, s_Box;
 
     public static void Register()
@@ -87,37 +86,6 @@ public static class LevelScenes
     }
 
     // ---- building blocks ----
-
-    static GameObject Go(string a_Name, Transform a_Parent, float x = 0f, float y = 0f, float z = 0f)
-    {
-        GameObject go = new GameObject(a_Name);
-        if (a_Parent != null)
-        {
-            go.transform.parent = a_Parent;
-        }
-        go.transform.localPosition = new Vector3(x, y, z);
-        return go;
-    }
-
-    /// <summary>A scene root, inactive while it is wired; Done activates the roots in creation order.</summary>
-    static GameObject Root(string a_Name, float x = 0f, float y = 0f, float z = 0f)
-    {
-        GameObject go = Go(a_Name, null, x, y, z);
-        go.SetActive(false);
-        s_Roots.Add(go);
-        return go;
-    }
-
-    /// <summary>A prefab: an active template under the scene's inactive "Prefabs" holder, copied by Instantiate.</summary>
-    static GameObject Prefab(string a_Name, params Type[] a_Components)
-    {
-        GameObject go = Go(a_Name, s_Prefabs);
-        foreach (Type t in a_Components)
-        {
-            go.AddComponent(t);
-        }
-        return go;
-    }
 
     /// <summary>A one-shot blank effect that removes itself once its short particle burst is over.</summary>
     static GameObject Fx(string a_Name)
@@ -206,10 +174,6 @@ public static class LevelScenes
     /// <summary>The prefabs of a level scene; the three kept in saved steps are registered with Resources.</summary>
     static void MakePrefabs()
     {
-        GameObject holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        s_Prefabs = holder.transform;
-
         GameObject head = Part("BirdHead", PartFolders[0]);
         HeadAnimator(head);
         head.AddComponent<SnakeHead>();
@@ -266,7 +230,7 @@ public static class LevelScenes
 
         foreach (KeyValuePair<string, string> p in PrefabPaths)
         {
-            Resources.Register(p.Value, s_Prefabs.Find(p.Key).gameObject);
+            Resources.Register(p.Value, Prefabs.Find(p.Key).gameObject);
         }
     }
 
@@ -274,7 +238,6 @@ public static class LevelScenes
 
     static void Build(string a_Level)
     {
-        s_Roots.Clear();
         MakePrefabs();
         string[] rows = Layouts[a_Level];
         int w = rows[0].Length, h = rows.Length;
@@ -370,11 +333,7 @@ public static class LevelScenes
         {
             Tutorial(grid, arrows, goal);
         }
-        foreach (GameObject go in s_Roots)
-        {
-            go.SetActive(true);
-        }
-        s_Roots.Clear();
+        ActivateRoots();
     }
 
     /// <summary>A scene copy of a prefab at a grid cell, keeping the prefab's (flattened) name.</summary>

@@ -3,12 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using static SceneKit;
 
 public static class MenuScenes
 {
-    static readonly List<GameObject> s_Roots = new List<GameObject>();
     static readonly List<Behaviour> s_Late = new List<Behaviour>();
-    static Transform s_Prefabs;
 
     /// <summary>
     /// Registers the splash (0), the title screen (1, T1_TitleScreen), LevelSelector, CreditsFromMenu
@@ -26,59 +25,16 @@ public static class MenuScenes
 
     // ---- building blocks ----
 
-    /// <summary>A child object at a local position.</summary>
-    static GameObject Go(string a_Name, Transform a_Parent, float x = 0f, float y = 0f, float z = 0f)
-    {
-        GameObject go = new GameObject(a_Name);
-        if (a_Parent != null)
-        {
-            go.transform.parent = a_Parent;
-        }
-        go.transform.localPosition = new Vector3(x, y, z);
-        return go;
-    }
-
-    /// <summary>A scene root, kept inactive while it is wired so Awake sees the wired fields.</summary>
-    static GameObject Root(string a_Name, float x = 0f, float y = 0f, float z = 0f)
-    {
-        GameObject go = Go(a_Name, null, x, y, z);
-        go.SetActive(false);
-        s_Roots.Add(go);
-        return go;
-    }
-
     /// <summary>Activates the scene's roots in creation order (their Awake and OnEnable run now).</summary>
     static void Done()
     {
-        foreach (GameObject go in s_Roots)
-        {
-            go.SetActive(true);
-        }
-        s_Roots.Clear();
+        ActivateRoots();
         // Enabled last, so their Start runs after the Start of everything else in the scene.
         foreach (Behaviour b in s_Late)
         {
             b.enabled = true;
         }
         s_Late.Clear();
-        s_Prefabs = null;
-    }
-
-    /// <summary>A prefab: an active template under the scene's inactive "Prefabs" holder, copied by Instantiate.</summary>
-    static GameObject Prefab(string a_Name, params Type[] a_Components)
-    {
-        if (s_Prefabs == null)
-        {
-            GameObject holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            s_Prefabs = holder.transform;
-        }
-        GameObject go = Go(a_Name, s_Prefabs);
-        foreach (Type t in a_Components)
-        {
-            go.AddComponent(t);
-        }
-        return go;
     }
 
     /// <summary>A one-shot effect prefab (a short burst and sound) that removes itself when both are done.</summary>
