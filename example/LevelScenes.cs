@@ -9,7 +9,6 @@ public static class LevelScenes
 {
     /// <summary>The levels in lvlmapping.bin order, all of tile set T1.</summary>
     public static readonly string[] Names = { "Tutorial", "Start_02", "Start_03" };
-    public const string TileSet = "T1";
 
     /// <summary>
     /// One character a cell, top row first: # wall, ^ spike, o fruit, % box, G goal, @ portal (the first two

@@ -14,7 +14,6 @@ namespace InControl
     public abstract class BindingSource : InputControlSource, IEquatable<BindingSource>
     {
         public abstract string Name { get; }
-        public abstract BindingSourceType BindingSourceType { get; }
         public abstract float GetValue(InputDevice inputDevice);
         public bool GetState(InputDevice inputDevice) { return GetValue(inputDevice) != 0f; }
         /// <summary>The value this binding had on the previous frame.</summary>
@@ -45,7 +44,6 @@ namespace InControl
         }
 
         public override string Name { get { return string.Join("+", keys); } }
-        public override BindingSourceType BindingSourceType { get { return BindingSourceType.KeyBindingSource; } }
         public override float GetValue(InputDevice inputDevice) { return keys.Length > 0 && keys.All(KeyMap.Held) ? 1f : 0f; }
         internal override float GetPreviousValue() { return keys.Length > 0 && keys.All(KeyMap.HeldBefore) ? 1f : 0f; }
 

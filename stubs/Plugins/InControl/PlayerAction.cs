@@ -91,9 +91,6 @@ namespace InControl
         }
 
         public Vector2 Value { get { return ValueAt(false); } }
-        public float X { get { return Value.x; } }
-        public float Y { get { return Value.y; } }
-        public bool IsPressed { get { return NonZero(ValueAt(false)); } }
         /// <summary>True on the frame the value becomes non-zero.</summary>
         public bool WasPressed { get { return NonZero(ValueAt(false)) && !NonZero(ValueAt(true)); } }
 

@@ -10,8 +10,6 @@ public abstract class UITweener : MonoBehaviour
     public float duration = 1f;
     float mFactor;
 
-    public float tweenFactor { get { return mFactor; } }
-
     public static T Begin<T>(GameObject go, float duration) where T : UITweener
     {
         T comp = go.GetComponent<T>();

@@ -82,12 +82,6 @@ public class UIKeyNavigation : MonoBehaviour
     public GameObject onRight;
     public bool startsSelected;
 
-    /// <summary>The key navigation of the selected object, or null.</summary>
-    public static UIKeyNavigation current
-    {
-        get { GameObject go = UICamera.selectedObject; return go != null ? go.GetComponent<UIKeyNavigation>() : null; }
-    }
-
     protected void OnEnable()
     {
         if (startsSelected && (UICamera.selectedObject == null || !UICamera.selectedObject.activeInHierarchy)) { SetSelected(); }

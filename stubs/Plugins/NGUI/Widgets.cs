@@ -62,12 +62,6 @@ public class UIButton : MonoBehaviour
     public static UIButton current;
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
-    public bool isEnabled
-    {
-        get { return enabled; }
-        set { enabled = value; }
-    }
-
     public void OnClick()
     {
         if (!enabled) { return; }

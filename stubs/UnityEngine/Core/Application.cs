@@ -83,7 +83,7 @@ namespace UnityEngine
             }
             string name = s_Pending;
             s_Pending = null;
-            Engine.UnloadScene(false);
+            Engine.UnloadScene();
             loadedLevelName = name;
             loadedLevel = s_IndexOf.TryGetValue(name, out int index) ? index : -1;
             s_ByName[name]();

@@ -28,7 +28,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            UnloadScene(true);
+            UnloadScene();
             s_Objects.Clear();
             s_DeadObjects = 0;
             s_PendingStart.Clear();
@@ -142,12 +142,12 @@ namespace UnityEngine
             Application.LoadPendingLevel();
         }
 
-        // Every object goes except those kept with DontDestroyOnLoad (unless all go).
-        internal static void UnloadScene(bool all)
+        // Every object goes.
+        internal static void UnloadScene()
         {
             foreach (GameObject go in Objects())
             {
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null && (all || !go.m_DontDestroy))
+                if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
                 {
                     DestroyNow(go);
                 }

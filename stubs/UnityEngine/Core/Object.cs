@@ -10,7 +10,6 @@ namespace UnityEngine
         [NonSerialized] internal int m_InstanceID = ++s_NextId;
         [NonSerialized] internal string m_Name = "";
         [NonSerialized] internal bool m_Destroyed;
-        [NonSerialized] internal bool m_DontDestroy;
 
         public string name
         {
@@ -25,7 +24,6 @@ namespace UnityEngine
         {
             Object o = (Object)MemberwiseClone();
             o.m_InstanceID = ++s_NextId;
-            o.m_DontDestroy = false;
             return o;
         }
 
@@ -69,25 +67,6 @@ namespace UnityEngine
             {
                 Engine.DestroyNow(obj);
             }
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null)
-            {
-                go.transform.root.gameObject.m_DontDestroy = true;
-            }
-            else if ((object)target != null)
-            {
-                target.m_DontDestroy = true;
-            }
-        }
-
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, new Pose(position, rotation));
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }

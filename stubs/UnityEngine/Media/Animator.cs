@@ -11,17 +11,12 @@ namespace UnityEngine
         internal int m_ShortNameHash;
         internal int m_TagHash;
         internal float m_NormalizedTime;
-        internal float m_Length;
-        internal bool m_Loop;
 
-        public int fullPathHash { get { return m_FullPathHash; } }
         public int shortNameHash { get { return m_ShortNameHash; } }
         public int nameHash { get { return m_FullPathHash; } }
         public int tagHash { get { return m_TagHash; } }
         // The whole part counts the loops done, the fraction is the progress in the current one.
         public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
-        public bool loop { get { return m_Loop; } }
     }
 
     public class Animator : Behaviour
@@ -187,7 +182,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { Set(StringToHash(name), value, false); }
         public float GetFloat(string name) { return Get(StringToHash(name)); }
         public void SetInteger(string name, int value) { Set(StringToHash(name), value, false); }
-        public int GetInteger(string name) { return (int)Get(StringToHash(name)); }
         // A trigger stays set until a transition uses it up.
         public void SetTrigger(string name) { Set(StringToHash(name), 1f, true); }
 
@@ -245,9 +239,7 @@ namespace UnityEngine
                 m_FullPathHash = StringToHash(l.name + "." + s.name),
                 m_ShortNameHash = StringToHash(s.name),
                 m_TagHash = StringToHash(s.tag),
-                m_NormalizedTime = time,
-                m_Length = s.length,
-                m_Loop = s.loop
+                m_NormalizedTime = time
             };
         }
 

@@ -47,13 +47,6 @@ namespace UnityEngine
             time = 0f;
         }
 
-        public void Stop()
-        {
-            Begin();
-            m_Playing = false;
-            time = 0f;
-        }
-
         // Awake, done on first use: a source with a clip set to play on awake starts playing.
         void Begin()
         {
