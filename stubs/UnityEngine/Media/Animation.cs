@@ -1,5 +1,6 @@
 // Engine stand-in: plain replacement of UnityEngine's legacy Animation, AnimationState, AnimationClip, AnimationCurve,
-// Keyframe and their enums; states keep time, speed, weight and fades and advance each frame.
+// Keyframe, AnimationEvent and their enums; states keep time, speed, weight and fades and advance each frame, and send
+// their clip's events as they pass them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,12 +69,42 @@ namespace UnityEngine
         }
     }
 
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public int intParameter;
+    }
+
     public class AnimationClip : Object
     {
         // The stand-in's clips have no imported curves to measure, so the host gives the length.
         public float length = 1f;
         public WrapMode wrapMode = WrapMode.Default;
         internal readonly List<Binding> m_Curves = new List<Binding>();
+        internal readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            m_Events.Add(evt);
+        }
+
+        // Sends, as a message to a_GO with the event's int, each event that the play time passes from a_From (in) to
+        // a_To (out, but in at the end of a clip that does not loop).
+        internal void SendEvents(GameObject a_GO, float a_From, float a_To, bool a_Loop)
+        {
+            foreach (AnimationEvent e in m_Events.ToArray())
+            {
+                float t = a_Loop && length > 0f ? e.time + Mathf.Floor(a_From / length) * length : e.time;
+                for (; t < a_To || !a_Loop && t == length && a_To >= length; t += length)
+                {
+                    if (t >= a_From)
+                        a_GO.SendMessage(e.functionName, e.intParameter, SendMessageOptions.RequireReceiver);
+                    if (!a_Loop || length <= 0f)
+                        break;
+                }
+            }
+        }
 
         internal class Binding
         {
@@ -363,10 +394,12 @@ namespace UnityEngine
                     CrossFade(q.name, q.fadeLength);
                 }
             }
+            var passed = new List<(AnimationState, float)>();
             foreach (AnimationState s in m_States)
             {
                 if (!s.enabled)
                     continue;
+                passed.Add((s, s.time));
                 if (s.m_FadeSpeed > 0f)
                 {
                     s.weight = Mathf.MoveTowards(s.weight, s.m_FadeTarget, s.m_FadeSpeed * dt);
@@ -385,6 +418,8 @@ namespace UnityEngine
                     s.time = Mathf.Clamp(s.time, 0f, s.length);
             }
             Sample();
+            foreach ((AnimationState s, float from) in passed)
+                s.clip?.SendEvents(gameObject, from, s.time, s.EffectiveWrap == WrapMode.Loop);
             // A clip that plays once stops and rewinds after its end has been sampled.
             foreach (AnimationState s in m_States)
             {

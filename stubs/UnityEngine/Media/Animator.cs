@@ -1,5 +1,6 @@
 // Engine stand-in: plain replacement of UnityEngine's Animator and AnimatorStateInfo. With no controller asset, the
-// host names the states (AddState) and transitions (AddTransition); parameters exist once set; time advances.
+// host names the states (AddState, with a clip whose events the state sends as it plays) and transitions
+// (AddTransition); parameters exist once set; time advances.
 using System;
 using System.Collections.Generic;
 
@@ -28,6 +29,7 @@ namespace UnityEngine
             public float length = 1f;
             public string tag = "";
             public bool loop;
+            public AnimationClip clip;
         }
 
         [Serializable]
@@ -98,7 +100,7 @@ namespace UnityEngine
 
         // Host: adds a state to a layer (layers up to that index are made); the first named state of a layer
         // becomes its default one. Adding a state again updates its length, tag and looping.
-        public void AddState(string name, int layer = 0, float length = 1f, string tag = "", bool loop = false)
+        public void AddState(string name, int layer = 0, float length = 1f, string tag = "", bool loop = false, AnimationClip clip = null)
         {
             while (m_Layers.Count <= layer)
                 AddLayer();
@@ -117,6 +119,7 @@ namespace UnityEngine
             s.length = length;
             s.tag = tag ?? "";
             s.loop = loop;
+            s.clip = clip;
         }
 
         // Host: from (null = any state) to a state of the same layer, when the bool or trigger parameter is set (null
@@ -267,7 +270,10 @@ namespace UnityEngine
                 }
                 else if (l.next == null)
                     StartTransition(l);
-                l.time += dt / Math.Max(l[l.current].length, 1e-4f);
+                State playing = l[l.current];
+                float from = l.time;
+                l.time += dt / Math.Max(playing.length, 1e-4f);
+                playing.clip?.SendEvents(gameObject, from * playing.length, l.time * playing.length, playing.loop);
                 if (l.next != null)
                 {
                     l.nextTime += dt / Math.Max(l[l.next].length, 1e-4f);
