@@ -54,13 +54,14 @@ public static class Program
             Console.Write(Picture.Draw());
             if (Application.HasQuit)
             {
-                return;
+                break;
             }
         }
         if (!Application.HasQuit)
         {
             Application.Quit();
         }
+        Scenes.End();
     }
 
     static Resolution Size(int a_W, int a_H)

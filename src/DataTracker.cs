@@ -22,11 +22,17 @@ public class DataTracker
     }
 
     /// <summary>
-    /// The file name is only built here; nothing is written.
+    /// Closes the root stamp and writes the whole tree to a time-stamped file in the working folder.
     /// </summary>
     ~DataTracker()
     {
         string filepath = String.Format("playdata-{0:yyyy-MM-dd_hh-mm-ss-tt}.xml", System.DateTime.Now);
+        m_Root.Close();
+        using (XmlTextWriter writer = new XmlTextWriter(filepath, System.Text.Encoding.UTF8))
+        {
+            writer.Formatting = Formatting.Indented;
+            m_Root.WriteOut(writer);
+        }
     }
     
     public static DataTracker Instance()

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -195,6 +196,23 @@ public class UndoSaveTests
         Assert.Equal(0, Game.Find<GridLogic>().CurrentStep);
         Assert.Equal(0, Game.Find<GridLogic>().MaxStep);
         Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void TheSessionsStampsAreWrittenToThePlayLogWhenTheProgramEnds()
+    {
+        Game game = Tutorial();
+        game.Press(KeyCode.RightArrow);
+        game.Press(KeyCode.RightArrow);
+        game.Press(KeyCode.Z);
+        Application.Quit(); // mid-level: quitting closes the level's stamp
+        Scenes.End();
+        XElement root = XElement.Load(Directory.GetFiles(game.Dir, "playdata-*.xml").Single());
+        XElement level = root.Elements().Single(e => (string)e.Attribute("Event") == "Started level");
+        Assert.Equal("Tutorial", (string)level.Attribute("Level"));
+        Assert.Equal("Completed move 1,Completed move 2,Stepped 1", string.Join(",", level.Elements().Skip(1).Select(e => e.Attribute("Event").Value + " " + e.Attribute("Step").Value)));
+        Assert.NotEqual("12:00:00", (string)level.Attribute("EndTime"));
+        Assert.NotEqual("12:00:00", (string)root.Attribute("EndTime"));
     }
 
     [Fact]

@@ -89,9 +89,11 @@ namespace UnityEngine
             s_ByName[name]();
         }
 
+        // As the program ends, every live object is disabled and destroyed after OnApplicationQuit.
         public static void Quit()
         {
             Engine.SendToAll("OnApplicationQuit", null);
+            Engine.UnloadScene();
             HasQuit = true;
         }
 
