@@ -155,8 +155,8 @@ public static class MenuScenes
         Toggle("Music", menu.transform, 3.5f, gui, "MusicState");
         Toggle("Sound", menu.transform, 3f, gui, "SFXState");
         Toggle("ToggleGrid", menu.transform, 2.5f, gui, "GridPaintChanged");
-        Toggle("ToggleAA", menu.transform, 2f, null, null);
-        Toggle("ToggleFullscreen", menu.transform, 1.5f, null, null);
+        Toggle("ToggleAA", menu.transform, 2f, gui, "AAState");
+        Toggle("ToggleFullscreen", menu.transform, 1.5f, gui, "FullscreenState");
         Button("Close", menu.transform, -4f, -3.5f, close);
 
         // Resolution popup, its label and its apply button.

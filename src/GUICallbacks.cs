@@ -43,6 +43,19 @@ public class GUICallbacks : MonoBehaviour
 		SaveStateManager.Instance().m_ValMap["Grid"] = check.ToString();
 	}
 
+	public void AAState()
+	{
+		// NGUI really seems to hate using toggles
+		bool check = FixBool( UIToggle.current.value );
+		SaveStateManager.Instance().m_ValMap[ "HQ" ] = check.ToString();
+		QualitySettings.antiAliasing = check ? 4 : 0;
+	}
+
+	public void FullscreenState()
+	{
+		Screen.fullScreen = UIToggle.current.value;
+	}
+
     public void Start()
     {
         GameObject go = GameObject.Find( "GridLogic" );

@@ -157,6 +157,32 @@ public class MenuTests
     }
 
     [Fact]
+    public void AntiAliasingIsAppliedAndSavedAndFullscreenApplied()
+    {
+        try
+        {
+            var game = new Game();
+            game.Press(KeyCode.Return, 2);
+            game.Send("SettingsButton", "OnClick");
+            Flip("ToggleAA");
+            Flip("ToggleFullscreen");
+            Assert.Equal((4, true), (QualitySettings.antiAliasing, Screen.fullScreen));
+            Application.Quit();
+
+            // The next session's title applies the saved anti-aliasing.
+            QualitySettings.antiAliasing = 0;
+            new Game(game.Dir).Press(KeyCode.Return, 2);
+            Assert.Equal(4, QualitySettings.antiAliasing);
+            Assert.Empty(game.Errors);
+        }
+        finally
+        {
+            Screen.fullScreen = false;
+            QualitySettings.antiAliasing = 0;
+        }
+    }
+
+    [Fact]
     public void MusicAndSfxMuteStateFollowTheToggles()
     {
         var game = new Game();
