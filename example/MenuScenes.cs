@@ -143,6 +143,9 @@ public static class MenuScenes
             Button("CreditsButton", container.transform, 0f, -1.6f, new EventDelegate(gui, "GoToCredits"));
             Button("SettingsButton", container.transform, 0f, -2.2f, open);
             Button("QuitButton", container.transform, 0f, -2.8f, new EventDelegate(gui, "QuitGame"));
+            // Keys walk the buttons from the first, as they walk the remap rows.
+            container.AddComponent<InControlNGUIMapping>();
+            Ring(container.transform).GetComponent<UIKeyNavigation>().startsSelected = true;
         }
         else
         {
@@ -184,27 +187,32 @@ public static class MenuScenes
         GameObject rows = Go("Rows", controls.transform);
         rows.AddComponent<UIButton>();
         rows.AddComponent<InControlNGUIMapping>();
-        List<GameObject> all = new List<GameObject>();
         foreach (InControl.PlayerAction action in MappedInput.Instance().Actions)
         {
-            GameObject row = Widget(action.Name, rows.transform, 3f, 3.6f - 0.45f * all.Count);
+            GameObject row = Widget(action.Name, rows.transform, 3f, 3.6f - 0.45f * rows.transform.childCount);
             RemapControlls remap = row.AddComponent<RemapControlls>();
             remap.m_RemapGUI = controls;
             remap.m_Menu = rows;
             row.AddComponent<UIButton>().onClick.Add(new EventDelegate(remap, "Remap"));
-            row.AddComponent<UIKeyNavigation>();
             Label("Name", row.transform, string.Empty);
             Label("Bound", row.transform, string.Empty);
-            all.Add(row);
         }
-        for (int i = 0; i < all.Count; ++i)
-        {
-            UIKeyNavigation nav = all[i].GetComponent<UIKeyNavigation>();
-            nav.onUp = all[(i + all.Count - 1) % all.Count];
-            nav.onDown = all[(i + 1) % all.Count];
-        }
+        Ring(rows.transform);
         Button("Back", controls.transform, 3f, -3.8f, close).AddComponent<InControlNGUIMapping>();
         return gui;
+    }
+
+    /// <summary>Gives a_Parent's children key navigation, Up and Down going round them in order; returns the first.</summary>
+    static GameObject Ring(Transform a_Parent)
+    {
+        int n = a_Parent.childCount;
+        for (int i = 0; i < n; ++i)
+        {
+            UIKeyNavigation nav = a_Parent.GetChild(i).gameObject.AddComponent<UIKeyNavigation>();
+            nav.onUp = a_Parent.GetChild((i + n - 1) % n).gameObject;
+            nav.onDown = a_Parent.GetChild((i + 1) % n).gameObject;
+        }
+        return a_Parent.GetChild(0).gameObject;
     }
 
     /// <summary>A scroll view (for its items' drag) inside a panel that SpringPanel moves.</summary>

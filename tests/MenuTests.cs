@@ -183,6 +183,21 @@ public class MenuTests
     }
 
     [Fact]
+    public void TheTitleIsPlayedByKeys()
+    {
+        var game = new Game();
+        game.Press(KeyCode.Return, 2);
+        Assert.Equal("PlayButton", UICamera.selectedObject?.name);
+        game.Press(KeyCode.UpArrow);
+        Assert.Equal("QuitButton", UICamera.selectedObject.name);
+        game.Press(KeyCode.DownArrow);
+        game.Press(KeyCode.DownArrow);
+        game.Press(KeyCode.Return);
+        Assert.Equal("CreditsFromMenu", Scene);
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
     public void MusicAndSfxMuteStateFollowTheToggles()
     {
         var game = new Game();
