@@ -301,6 +301,9 @@ public static class MenuScenes
         intro.playAutomatically = false;
         intro.clip = new AnimationClip();
         intro.clip.name = "map_intro";
+        // A blank placeholder: the camera dips half a unit and comes back over 1.2 seconds.
+        intro.clip.length = 1.2f;
+        intro.clip.SetCurve("", typeof(Transform), "localPosition.y", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.6f, -0.5f), new Keyframe(1.2f, 0f)));
         intro.AddClip(intro.clip, "map_intro");
         LevelSelectorCamera lsc = cam.AddComponent<LevelSelectorCamera>();
         lsc.m_ClickEffectCompleted = Effect("ClickEffectCompleted");

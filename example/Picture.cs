@@ -1,6 +1,7 @@
 // The start: draws the running scene as text (grid cells, world map nodes, camera, visible widgets and texts).
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -32,6 +33,12 @@ public static class Picture
         {
             Vector3 at = cam.transform.position;
             sb.Append(string.Format(CultureInfo.InvariantCulture, "camera {0:0.00} {1:0.00} size {2:0.00}\n", at.x, at.y, cam.orthographicSize));
+        }
+        // The map's lock, a private field as an inspector shows it.
+        LevelSelectorCamera selector = Object.FindObjectOfType<LevelSelectorCamera>();
+        if (selector != null && (bool)typeof(LevelSelectorCamera).GetField("m_Locked", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(selector))
+        {
+            sb.Append(selector.GetComponent<Animation>().isPlaying ? "map locked: intro playing\n" : "map locked: a key or touch plays the intro\n");
         }
         foreach (GoalPointerArt arrow in Object.FindObjectsOfType<GoalPointerArt>())
         {

@@ -37,6 +37,16 @@ public class LevelSelectorCamera : CameraMovementBase
 		m_Grid = FindObjectOfType<LevelGrid>().gameObject;
 
         Vector4 camVec = SaveStateManager.Instance().m_LastWorldCamPos;
+        // With no stored view (the map never left for a level) the map waits for its intro.
+        if (camVec.w < 0f)
+        {
+            m_Locked = true;
+        }
+        else
+        {
+            transform.localPosition = camVec;
+            GetComponent<Camera>().orthographicSize = camVec.w;
+        }
 
         base.Start();
 	}

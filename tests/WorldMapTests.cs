@@ -192,7 +192,8 @@ public class WorldMapTests
         Assert.False(trail.loop);
         Assert.NotNull(GameObject.Find("FinalSplash(Clone)"));
 
-        // Open now: hovering selects it, with the selector's sound, and a click starts it.
+        // Open now: once the map's intro has played, hovering selects it, with the selector's sound, and a click starts it.
+        game.Press(KeyCode.Escape, 1.5f);
         Input.mousePosition = ScreenAt("Start_03");
         Engine.Frame();
         Assert.Equal(new Point2DI(2, 1), Game.Find<LevelGrid>().GetSelected());
@@ -200,6 +201,31 @@ public class WorldMapTests
         Click(ScreenAt("Start_03"));
         Engine.Run(2);
         Assert.Equal("Start_03", Application.loadedLevelName);
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void TheMapPlaysItsIntroUntilALevelIsStartedFromItThenKeepsItsView()
+    {
+        var game = new Game();
+        SaveStateManager.Instance().SetState("Start_02", LevelState.Unlocked);
+        OpenMap();
+        // Locked: the first key plays the intro and selects nothing; selection starts once it has played.
+        game.Press(KeyCode.RightArrow, 0.5f);
+        Assert.True(Camera.main.GetComponent<Animation>().isPlaying);
+        Assert.Equal(new Point2DI(0, 0), Game.Find<LevelGrid>().GetSelected());
+        Engine.Run(1);
+        game.Press(KeyCode.RightArrow);
+        Assert.Equal(new Point2DI(1, 0), Game.Find<LevelGrid>().GetSelected());
+
+        // The zoom it starts a level with is saved and comes back after a restart, with no intro.
+        game.Press(KeyCode.PageUp);
+        float size = Camera.main.orthographicSize;
+        game.Press(KeyCode.Return, 2);
+        Application.Quit();
+        new Game(game.Dir).Load("LevelSelector");
+        Assert.Equal(size, Camera.main.orthographicSize, 3);
+        Assert.DoesNotContain("map locked", Picture.Draw());
         Assert.Empty(game.Errors);
     }
 
