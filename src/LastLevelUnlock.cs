@@ -68,7 +68,19 @@ public class LastLevelUnlock : MonoBehaviour
 		for (int i = 0; i < m_Levels.Count; ++i)
 		{
 			LevelNode node = m_Levels[i].GetComponent<LevelNode>();
+			if (node.CurrentLevelState < LevelState.JustCompleted)
+			{
+				continue;
+			}
 			++countTotal;
+			if (node.CurrentLevelState == LevelState.JustCompleted)
+			{
+				// Completed on this visit: its "Done" flag follows in Update after m_UnlockDelay.
+				m_JustCompleted.Add(i);
+				m_CurUnlockDelay = m_UnlockDelay;
+				++countSkipped;
+				continue;
+			}
 			// Likewise 1-based, e.g. the third level sets "3Skip".
 			animator.SetBool((i + 1) + "Skip", true);
 		}

@@ -230,6 +230,26 @@ public class WorldMapTests
     }
 
     [Fact]
+    public void TheFinalNodesFlagsFollowItsRequirements()
+    {
+        var game = new Game();
+        void Flags(float a_After, string a_Set) { Engine.Run(a_After); Assert.Contains("flags:" + a_Set + "\n", Picture.Draw()); }
+        // Tutorial completed on this visit: its Done flag after the unlock delay, no all-flag.
+        SaveStateManager.Instance().SetState("Tutorial", LevelState.JustCompleted);
+        OpenMap();
+        Flags(0, "");
+        Flags(0.6f, "1Done");
+
+        // Then Start_02: Skip for the Tutorial at once, Done for Start_02, then allCompleted after the longer delay.
+        SaveStateManager.Instance().SetState("Start_02", LevelState.JustCompleted);
+        OpenMap();
+        Flags(0, "1Skip");
+        Flags(0.6f, "1Skip,2Done");
+        Flags(0.5f, "allCompleted,1Skip,2Done");
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
     public void HiddenNodesAreSkipped()
     {
         var game = new Game();
