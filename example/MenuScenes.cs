@@ -143,6 +143,9 @@ public static class MenuScenes
             Button("CreditsButton", container.transform, 0f, -1.6f, new EventDelegate(gui, "GoToCredits"));
             Button("SettingsButton", container.transform, 0f, -2.2f, open);
             Button("QuitButton", container.transform, 0f, -2.8f, new EventDelegate(gui, "QuitGame"));
+            // Keys walk the buttons from the first, as they walk the remap rows.
+            container.AddComponent<InControlNGUIMapping>();
+            Ring(container.transform).GetComponent<UIKeyNavigation>().startsSelected = true;
         }
         else
         {
@@ -155,8 +158,8 @@ public static class MenuScenes
         Toggle("Music", menu.transform, 3.5f, gui, "MusicState");
         Toggle("Sound", menu.transform, 3f, gui, "SFXState");
         Toggle("ToggleGrid", menu.transform, 2.5f, gui, "GridPaintChanged");
-        Toggle("ToggleAA", menu.transform, 2f, null, null);
-        Toggle("ToggleFullscreen", menu.transform, 1.5f, null, null);
+        Toggle("ToggleAA", menu.transform, 2f, gui, "AAState");
+        Toggle("ToggleFullscreen", menu.transform, 1.5f, gui, "FullscreenState");
         Button("Close", menu.transform, -4f, -3.5f, close);
 
         // Resolution popup, its label and its apply button.
@@ -184,27 +187,32 @@ public static class MenuScenes
         GameObject rows = Go("Rows", controls.transform);
         rows.AddComponent<UIButton>();
         rows.AddComponent<InControlNGUIMapping>();
-        List<GameObject> all = new List<GameObject>();
         foreach (InControl.PlayerAction action in MappedInput.Instance().Actions)
         {
-            GameObject row = Widget(action.Name, rows.transform, 3f, 3.6f - 0.45f * all.Count);
+            GameObject row = Widget(action.Name, rows.transform, 3f, 3.6f - 0.45f * rows.transform.childCount);
             RemapControlls remap = row.AddComponent<RemapControlls>();
             remap.m_RemapGUI = controls;
             remap.m_Menu = rows;
             row.AddComponent<UIButton>().onClick.Add(new EventDelegate(remap, "Remap"));
-            row.AddComponent<UIKeyNavigation>();
             Label("Name", row.transform, string.Empty);
             Label("Bound", row.transform, string.Empty);
-            all.Add(row);
         }
-        for (int i = 0; i < all.Count; ++i)
-        {
-            UIKeyNavigation nav = all[i].GetComponent<UIKeyNavigation>();
-            nav.onUp = all[(i + all.Count - 1) % all.Count];
-            nav.onDown = all[(i + 1) % all.Count];
-        }
+        Ring(rows.transform);
         Button("Back", controls.transform, 3f, -3.8f, close).AddComponent<InControlNGUIMapping>();
         return gui;
+    }
+
+    /// <summary>Gives a_Parent's children key navigation, Up and Down going round them in order; returns the first.</summary>
+    static GameObject Ring(Transform a_Parent)
+    {
+        int n = a_Parent.childCount;
+        for (int i = 0; i < n; ++i)
+        {
+            UIKeyNavigation nav = a_Parent.GetChild(i).gameObject.AddComponent<UIKeyNavigation>();
+            nav.onUp = a_Parent.GetChild((i + n - 1) % n).gameObject;
+            nav.onDown = a_Parent.GetChild((i + 1) % n).gameObject;
+        }
+        return a_Parent.GetChild(0).gameObject;
     }
 
     /// <summary>A scroll view (for its items' drag) inside a panel that SpringPanel moves.</summary>
@@ -293,6 +301,9 @@ public static class MenuScenes
         intro.playAutomatically = false;
         intro.clip = new AnimationClip();
         intro.clip.name = "map_intro";
+        // A blank placeholder: the camera dips half a unit and comes back over 1.2 seconds.
+        intro.clip.length = 1.2f;
+        intro.clip.SetCurve("", typeof(Transform), "localPosition.y", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.6f, -0.5f), new Keyframe(1.2f, 0f)));
         intro.AddClip(intro.clip, "map_intro");
         LevelSelectorCamera lsc = cam.AddComponent<LevelSelectorCamera>();
         lsc.m_ClickEffectCompleted = Effect("ClickEffectCompleted");

@@ -192,7 +192,8 @@ public class WorldMapTests
         Assert.False(trail.loop);
         Assert.NotNull(GameObject.Find("FinalSplash(Clone)"));
 
-        // Open now: hovering selects it, with the selector's sound, and a click starts it.
+        // Open now: once the map's intro has played, hovering selects it, with the selector's sound, and a click starts it.
+        game.Press(KeyCode.Escape, 1.5f);
         Input.mousePosition = ScreenAt("Start_03");
         Engine.Frame();
         Assert.Equal(new Point2DI(2, 1), Game.Find<LevelGrid>().GetSelected());
@@ -200,6 +201,51 @@ public class WorldMapTests
         Click(ScreenAt("Start_03"));
         Engine.Run(2);
         Assert.Equal("Start_03", Application.loadedLevelName);
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void TheMapPlaysItsIntroUntilALevelIsStartedFromItThenKeepsItsView()
+    {
+        var game = new Game();
+        SaveStateManager.Instance().SetState("Start_02", LevelState.Unlocked);
+        OpenMap();
+        // Locked: the first key plays the intro and selects nothing; selection starts once it has played.
+        game.Press(KeyCode.RightArrow, 0.5f);
+        Assert.True(Camera.main.GetComponent<Animation>().isPlaying);
+        Assert.Equal(new Point2DI(0, 0), Game.Find<LevelGrid>().GetSelected());
+        Engine.Run(1);
+        game.Press(KeyCode.RightArrow);
+        Assert.Equal(new Point2DI(1, 0), Game.Find<LevelGrid>().GetSelected());
+
+        // The zoom it starts a level with is saved and comes back after a restart, with no intro.
+        game.Press(KeyCode.PageUp);
+        float size = Camera.main.orthographicSize;
+        game.Press(KeyCode.Return, 2);
+        Application.Quit();
+        new Game(game.Dir).Load("LevelSelector");
+        Assert.Equal(size, Camera.main.orthographicSize, 3);
+        Assert.DoesNotContain("map locked", Picture.Draw());
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void TheFinalNodesFlagsFollowItsRequirements()
+    {
+        var game = new Game();
+        void Flags(float a_After, string a_Set) { Engine.Run(a_After); Assert.Contains("flags:" + a_Set + "\n", Picture.Draw()); }
+        // Tutorial completed on this visit: its Done flag after the unlock delay, no all-flag.
+        SaveStateManager.Instance().SetState("Tutorial", LevelState.JustCompleted);
+        OpenMap();
+        Flags(0, "");
+        Flags(0.6f, "1Done");
+
+        // Then Start_02: Skip for the Tutorial at once, Done for Start_02, then allCompleted after the longer delay.
+        SaveStateManager.Instance().SetState("Start_02", LevelState.JustCompleted);
+        OpenMap();
+        Flags(0, "1Skip");
+        Flags(0.6f, "1Skip,2Done");
+        Flags(0.5f, "allCompleted,1Skip,2Done");
         Assert.Empty(game.Errors);
     }
 
