@@ -45,7 +45,6 @@ public class GUICallbacks : MonoBehaviour
 
 	public void AAState()
 	{
-		// NGUI really seems to hate using toggles
 		bool check = FixBool( UIToggle.current.value );
 		SaveStateManager.Instance().m_ValMap[ "HQ" ] = check.ToString();
 		QualitySettings.antiAliasing = check ? 4 : 0;
