@@ -246,6 +246,7 @@ public static class LevelScenes
         grid.m_Width = w;
         grid.m_Height = h;
         grid.m_DeathY = -1;
+        Root("Achievements").AddComponent<AchievementWorldCompleted>(); // listens for the level's end
         BoxCollider box = gridGO.AddComponent<BoxCollider>();
         box.center = new Vector3((w - 1) / 2f, (h - 1) / 2f, 0f);
         box.size = new Vector3(w, h, 1f);

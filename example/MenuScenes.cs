@@ -221,6 +221,7 @@ public static class MenuScenes
     static void Splash()
     {
         Root("Splash").AddComponent<SaveStateRestore>();
+        MenuScenery.Startup();
         Audio();
         Done();
     }
@@ -244,7 +245,7 @@ public static class MenuScenes
         saver.m_TileSet = "T1";
         saver.m_TilesetName = "Meadow";
         Audio();
-        Gui(cam, true);
+        MenuScenery.Title(cam, Gui(cam, true));
         Done();
     }
 
@@ -349,6 +350,7 @@ public static class MenuScenes
         grid.sfx_selectorMove = Effect("SelectorMoveSound", false);
         grid.m_FinalLevel = levels[levels.Count - 1];
         grid.m_FinalRequiresCompleted = levels.GetRange(0, levels.Count - 1);
+        MenuScenery.Map(map.transform);
 
         Audio();
         Gui(cam, false);
@@ -422,6 +424,7 @@ public static class MenuScenes
         timing.AddComponent<CreditsTimingCoordinator>();
         Particles(Go("Sparkles", timing.transform), true);
         timing.transform.GetChild(0).gameObject.SetActive(false);
+        MenuScenery.Credits(timing);
         Audio();
         Done();
     }

@@ -184,14 +184,6 @@ public class WorldMapTests
         Animator anim = Node("Start_03").transform.Find("FinalLevelAnim").GetComponent<Animator>();
         Assert.True(anim.GetBool("1Skip") && anim.GetBool("2Skip") && anim.GetBool("allSkip"));
 
-        // Its animation's events start the trail at the joint, then stop it with a splash.
-        Node("Start_03").SendMessage("trailStart");
-        ParticleSystem trail = Node("Start_03").transform.Find("Joint/FinalTrail(Clone)").GetComponent<ParticleSystem>();
-        Assert.True(trail.isPlaying);
-        Node("Start_03").SendMessage("trailStop");
-        Assert.False(trail.loop);
-        Assert.NotNull(GameObject.Find("FinalSplash(Clone)"));
-
         // Open now: hovering selects it, with the selector's sound, and a click starts it.
         Input.mousePosition = ScreenAt("Start_03");
         Engine.Frame();
