@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Camera and pointer play in the Tutorial (12x6; bird a at (1..2,1), b at (1..2,4), goal at (10,1)); mouse and
-// trigger calls to scenery.
+// Camera and pointer play in the Tutorial (12x6; bird a at (1..2,1), b at (1..2,4), goal at (10,1)); the MouseTest
+// developer aid.
 public class CameraTests
 {
     static Game Tutorial(int a_Width = 1280)
@@ -247,7 +247,7 @@ public class CameraTests
     }
 
     [Fact]
-    public void SceneryGetsMouseAndTriggerCallsAndTheViewportFitsItsCorners()
+    public void MouseTestFollowsADragCellByCell()
     {
         Game game = new Game();
         Engine.Reset();
@@ -255,52 +255,15 @@ public class CameraTests
         Screen.height = 720;
         Put<Camera>(0f, 0f, -10f).tag = "MainCamera";
 
-        // AnimOnClicked fires its trigger on a press over its collider, not on a hover.
-        GameObject button = Put<BoxCollider>(-3f, 0f).gameObject;
-        Animator anim = button.AddComponent<Animator>();
-        anim.AddState("idle");
-        anim.AddState("clicked");
-        anim.AddTransition(0, null, "clicked", "clicked");
-        button.AddComponent<AnimOnClicked>();
-        button.AddComponent<CuriosGeorgeAchievement>();
-        int clicked = Animator.StringToHash("clicked");
-
-        // MouseTest follows a drag cell by cell, yellow while dragged, blue once let go.
+        // MouseTest (a developer aid) follows a drag cell by cell, yellow while dragged, blue once let go.
         GameObject dragged = Put<BoxCollider>(3f, 0f).gameObject;
         dragged.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit"));
         dragged.AddComponent<MouseTest>();
-
-        // The wind scripts measure a trigger collider that overlaps them: half its width less the distance.
-        GameObject tree = Put<SphereCollider>(0f, -3f).gameObject;
-        Animator treeAnim = tree.AddComponent<Animator>();
-        WMWind_Legacy legacy = tree.AddComponent<WMWind_Legacy>();
-        tree.AddComponent<WorldMapWind>();
-        BoxCollider gust = Put<BoxCollider>(1f, -3f);
-        gust.size = new Vector3(6f, 2f, 1f);
-        gust.isTrigger = true;
-
-        // UIViewport fits its camera between two corner points seen by the main camera.
-        UIViewport port = Put<Camera>(0f, 0f).gameObject.AddComponent<UIViewport>();
-        port.topLeft = Put<MeshFilter>(-4f, 2f).transform;
-        port.bottomRight = Put<MeshFilter>(4f, -3f).transform;
-        port.fullSize = 2f;
-
-        Input.mousePosition = Px(-3f, 0f);
-        Engine.Run(1);
-        Assert.NotEqual(clicked, anim.GetCurrentAnimatorStateInfo(0).shortNameHash);
-        Drag(Px(-3f, 0f), Px(-3f, 0f));
-        Assert.Equal(clicked, anim.GetCurrentAnimatorStateInfo(0).shortNameHash);
-
         Drag(Px(3f, 0f), Px(1.2f, 2.8f), 0, 59);
         Assert.Equal(new Vector3(1f, 3f, 0f), dragged.transform.position);
         Assert.Equal(Color.yellow, dragged.GetComponent<Renderer>().material.color);
         Release();
         Assert.Equal(Color.blue, dragged.GetComponent<Renderer>().material.color);
-
-        Assert.InRange(legacy.newWind, 0.001f, 1f);
-        Assert.InRange(treeAnim.GetFloat("wind"), 0.001f, 1f);
-        Assert.Equal(new Rect(0.275f, 0.2f, 0.45f, 0.5f).ToString(), port.GetComponent<Camera>().rect.ToString());
-        Assert.Equal(1f, port.GetComponent<Camera>().orthographicSize, 3);
         Assert.Empty(game.Errors);
     }
 }

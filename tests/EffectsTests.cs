@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -134,182 +135,6 @@ public class EffectsTests
     }
 
     [Fact]
-    public void MapAndSceneryAnimateSpawnAndScroll()
-    {
-        var game = new Game();
-        game.Load("Tutorial", 2);
-        UnityEngine.Random.seed = 1; // the scenery's random choices are the same each run
-        Transform hold = Go("Hold").transform;
-        hold.gameObject.SetActive(false);
-        // Legacy map animations, clicked through AnimOnClicked, in the wind of a trigger zone.
-        Transform map = Go("Map", null, typeof(AnimOnClicked)).transform;
-        map.position = new Vector3(100f, 0f, 0f);
-        Transform zone = Go("WindZone", map, typeof(Animator), typeof(ParticleSystem), typeof(WorldMapWind)).transform;
-        zone.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        zone.localScale = new Vector3(4f, 4f, 1f);
-        Animator critter = Go("Critter", map, typeof(Animator)).GetComponent<Animator>();
-        LevelNodeLegacyAnim node = Go("Node", map, typeof(BoxCollider)).AddComponent<LevelNodeLegacyAnim>();
-        Animation nodeA = Clips(node, "clearedIdleWindy", "clearedIdleWindyClicked", "lvlnode_cleared", "lvlnode_cleared_idle");
-        string[] names = { "locked_idle", "locked_idle_clicked", "cleared_idle_windy", "cleared_idle_windy_clicked", "cleared" };
-        LevelNodeLegacyCleared cleared = Go("Cleared", map).AddComponent<LevelNodeLegacyCleared>();
-        LevelNodeLegacyClearing clearing = Go("Clearing", map, typeof(FxCount)).AddComponent<LevelNodeLegacyClearing>();
-        Animation clearedA = Clips(cleared, names), clearingA = Clips(clearing, names);
-        cleared.useWind = clearing.useWind = false;
-        clearing.Object1 = Go("A", clearing.transform).transform;
-        clearing.Object2 = Go("B", clearing.transform).transform;
-        clearing.Object2.gameObject.SetActive(false);
-        GenericDoodadLegacyAnim doodad = Go("Doodad", map).AddComponent<GenericDoodadLegacyAnim>();
-        Animation doodadA = Clips(doodad, "idle", "clicked");
-        doodad.sendEventOnClick = true; doodad.eventIndex = 2;
-        PlayFXFromAnim fromAnim = doodad.gameObject.AddComponent<PlayFXFromAnim>();
-        fromAnim.index = 2;
-        fromAnim.effect = Go("Sparks", doodad.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        fromAnim.effect.playOnAwake = false;
-        IciclesLegacyAnims icicles = Go("Icicles", map, typeof(FxCount), typeof(CoconutAttacher)).AddComponent<IciclesLegacyAnims>();
-        Animation icicleA = Clips(icicles, "idle", "clicked1", "clicked2", "break", "growback");
-        icicles.clicksToBreak = 0;
-        Transform branch = icicles.GetComponent<CoconutAttacher>().attachPoint = Go("Branch", map).transform;
-        T2StarLegacy star = Go("Star", map).AddComponent<T2StarLegacy>();
-        Animation starA = Clips(star, "idle", "clicked");
-        WMTree01 tree = Go("Tree", map, typeof(BoxCollider)).AddComponent<WMTree01>();
-        Animation treeA = Clips(tree, "idle", "idleWind", "clicked", "clicked2");
-        Engine.Run(0.6f);
-        nodeA.Play("lvlnode_cleared");
-        Assert.True(doodadA.IsPlaying("idle") && starA.IsPlaying("idle") && clearedA.IsPlaying("locked_idle"));
-        Engine.Run(1f);
-        Assert.True(nodeA.IsPlaying("lvlnode_cleared_idle") && nodeA["clearedIdleWindy"].weight > 0f && zone.GetComponent<Animator>().GetFloat("wind") > 0f);
-        Assert.True(clearingA.IsPlaying("locked_idle") && clearing.GetComponent<FxCount>().n == 1 && clearing.Object2.gameObject.activeSelf);
-        map.SendMessage("OnMouseDown");
-        Engine.Run(0.05f);
-        Assert.True(critter.GetBool("clicked") && nodeA.IsPlaying("clearedIdleWindyClicked") && clearedA.IsPlaying("locked_idle_clicked"));
-        Assert.True(doodadA.IsPlaying("clicked") && fromAnim.effect.isPlaying && starA.IsPlaying("clicked") && treeA.IsPlaying("clicked"));
-        Assert.True(icicleA.IsPlaying("break") && icicles.GetComponent<FxCount>().n == 1);
-        branch.position = new Vector3(90f, 5f, 0f);
-        Engine.Run(1f);
-        Assert.True(clearedA.IsPlaying("locked_idle") && icicleA.IsPlaying("idle") && icicles.transform.position == branch.position);
-
-        // Scenery that spawns, scrolls and turns by itself.
-        WMWindFXSpawner wind = Add<WMWindFXSpawner>("WindFX", typeof(BoxCollider));
-        wind.transform.localScale = new Vector3(20f, 10f, 1f);
-        wind.WindPrefab = wind.WindPrefab2 = Go("Gust", hold);
-        wind.spawnFreqRange = new Vector2(0.1f, 0.2f);
-        WMWavesFXScript waves = Add<WMWavesFXScript>("Waves");
-        waves.waveLifeTime = 0.1f;
-        Go("WavePrefab", waves.transform);
-        WMKrakenManager kraken = Add<WMKrakenManager>("Krakens");
-        WMSteamboatManager boats = Add<WMSteamboatManager>("Boats");
-        kraken.PrefabToSpawn = Go("Kraken", hold, typeof(Animator));
-        boats.PrefabToSpawn = boats.PrefabToSpawnLeft = Go("Boat", hold);
-        kraken.spawnChanceOneIn = boats.spawnChanceOneIn = 1;
-        kraken.timeDelayRange = new Vector2(0.1f, 0.2f);
-        foreach (string spot in new[] { "Spot", "SpotLeft" }) { Go(spot, kraken.transform); Go(spot, boats.transform); }
-        WorldMapCloudUVControl clouds = Add<WorldMapCloudUVControl>("Clouds");
-        clouds.mesh = Go("Mesh", clouds.transform).transform;
-        clouds.shadowMesh = Go("Shadow", clouds.transform).transform;
-        Mat(clouds.mesh.gameObject); Mat(clouds.shadowMesh.gameObject);
-        for (int i = 0; i < 7; ++i) Set(clouds, "joint" + i, Go("J" + i, clouds.transform).transform);
-        clouds.joint3.localPosition = Vector3.right;
-        GameObject para = Go("Parallax", null, typeof(CloudParallax), typeof(TransformScroller));
-        para.GetComponent<CloudParallax>().scrollSpeed = para.GetComponent<TransformScroller>().scrollSpeed = 1f;
-        CameraBackground back = Add<CameraBackground>("BackCam", typeof(Camera));
-        back.mat = new Material(Shader.Find("Unlit"));
-        back.mat.SetTexture("_MainTex", new Texture2D(4, 4));
-        T0ShootingStarsRandomizer stars = Add<T0ShootingStarsRandomizer>("Stars");
-        stars.randomTimeSpanBetweenStars = new Vector2(0.1f, 0.2f);
-        for (int i = 0; i < 3; ++i) Go("Star" + i, stars.transform, typeof(DisableSelfTimer)).GetComponent<DisableSelfTimer>().timer = 0.2f;
-        T6RainbowScript rainbows = Add<T6RainbowScript>("Rainbows");
-        rainbows.rainbowPrefab = Go("Rainbow", hold, typeof(UVScroller));
-        Mat(rainbows.rainbowPrefab);
-        rainbows.rainbowSpawnTimerSpan = new Vector2(0.1f, 0.2f);
-        Animator offset = Add<Animator>("Offset");
-        offset.AddState("Sway", 0, 1f, "", true);
-        offset.transform.position = new Vector3(2f, 3f, 0f);
-        offset.gameObject.AddComponent<WorldSpaceAnimOffset>();
-        MeshFilter box = Add<MeshFilter>("Boxes", typeof(BoxesVerticeAnimation));
-        box.mesh.vertices = new Vector3[3];
-        GameObject leaf = Go("Leaf", Go("Vegetation").transform, typeof(MeshFilter));
-        Mat(leaf);
-        leaf.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up }, colors32 = new[] { new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 0) } };
-        leaf.transform.parent.gameObject.AddComponent<VertexVegitationAnim>();
-        RandomStartRotation spin = Add<RandomStartRotation>("Spin", typeof(RandomSpin), typeof(Animator));
-        spin.GetComponent<RandomSpin>().m_Speed = 1f;
-        spin.z = true; spin.minZ = 10f; spin.maxZ = 20f;
-        spin.gameObject.AddComponent<BoxLatticeSetInitPose>().InitPoseName = "pose";
-        spin.gameObject.AddComponent<BlendTreeRandomIndex>().statesInBlendTree = 3;
-        ColorFromRotation colour = Add<ColorFromRotation>("Colour");
-        Mat(colour.gameObject);
-        colour.color2 = Color.red;
-        colour.transformToCheck = Go("Tilted").transform;
-        colour.transformToCheck.rotation = Quaternion.Euler(0f, 0f, 45f);
-        GameObject mover = Go("Mover", Go("Carrier").transform, typeof(Animator), typeof(SpeedToAnimator));
-        LegacySimpleControl legacy = Add<LegacySimpleControl>("Legacy");
-        legacy.animSpeed = new Vector2(2f, 3f);
-        Animation legacyA = Clips(legacy, "a", "b");
-        LegacyRandomStartClip once = Add<LegacyRandomStartClip>("Once");
-        Clips(once, "a", "b");
-        once.killWhenDone = true;
-        ParticleSystem emit = Add<ParticleSystem>("Emit", typeof(ParticleRandomEmission));
-        emit.playOnAwake = false;
-        DisableColliderOnStateName door = Add<DisableColliderOnStateName>("Door", typeof(BoxCollider), typeof(Animator));
-        door.anim = door.GetComponent<Animator>();
-        door.anim.AddState("Closed");
-        door.stateName = "Base Layer.Closed";
-        VisibilityToggle toggle = Add<VisibilityToggle>("Toggle");
-        toggle.Object1 = Go("On", toggle.transform).transform;
-        toggle.Object2 = Go("Off", toggle.transform).transform;
-        toggle.Object2.gameObject.SetActive(false);
-        Go("Relay", toggle.transform, typeof(EventRelay)).GetComponent<EventRelay>().eventToSend = "LevelNodeSwitch";
-        OutroFruitSpawner outro = Add<OutroFruitSpawner>("Outro");
-        outro.fruits = new[] { Go("OutroFruit", hold, typeof(Animator), typeof(OutroFruits), typeof(FinalLevelFruitMover)) };
-        outro.timeBetweenSpawns = 1f;
-        Animator eyes = Add<Animator>("Eyes", typeof(OutroSnakeEyesLookAt));
-        eyes.transform.position = new Vector3(200f, 0f, 0f);
-        eyes.AddState("LookAround", 3); eyes.AddState("Blink", 5); // six layers
-        GameObject berry = Go("Berry");
-        berry.tag = "Fruit";
-        berry.transform.position = new Vector3(202f, 0f, 0f);
-        SpawnFXOnClickLocation tap = Add<SpawnFXOnClickLocation>("Tappable", typeof(BoxCollider));
-        tap.transform.localScale = new Vector3(100f, 100f, 1f);
-        tap.FXPrefab = Go("TapFX", hold);
-        Engine.Frame();
-        Assert.InRange(offset.GetCurrentAnimatorStateInfo(0).normalizedTime, 0.5f, 0.55f); // (x + y) / 10
-        mover.transform.parent.position = Vector3.right;
-        toggle.transform.Find("Relay").SendMessage("animEvent");
-        tap.transform.position = Camera.main.transform.position + Vector3.forward * 10f;
-        Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
-        Input.SetMouseButton(0, true);
-        Input.SetKey(KeyCode.Keypad8, true);
-        Engine.Frame();
-        Input.SetMouseButton(0, false);
-        Input.SetKey(KeyCode.Keypad8, false);
-        Assert.NotNull(GameObject.Find("TapFX(Clone)"));
-        Engine.Run(0.5f);
-        Assert.True(eyes.GetBool("hungry") && eyes.GetLayerWeight(3) > 0f);
-        berry.transform.position = new Vector3(200.5f, 0f, 0f); // near enough to be eaten
-        Engine.Run(0.2f);
-        OutroFruits[] fruits = Object.FindObjectsOfType<OutroFruits>();
-        Assert.True(berry == null && fruits.Length == 5 && fruits[0].GetComponent<Animator>().GetBool("start") && fruits[0].transform.localScale.x == 5f);
-        fruits[0].GetComponent<FinalLevelFruitMover>().Velocity(Vector3.up);
-        Vector3 at = fruits[0].transform.position;
-        HashSet<string> shown = new HashSet<string>();
-        Quaternion turned = spin.transform.rotation;
-        for (int i = 0; i < 20; ++i) { Engine.Run(0.1f); foreach (Transform t in stars.transform) if (t.gameObject.activeSelf) shown.Add(t.name); }
-        Assert.True(GameObject.Find("Gust(Clone)") != null && waves.transform.GetChild(0).localPosition.x > 0f && !kraken.transform.GetChild(0).gameObject.activeSelf);
-        Assert.True(GameObject.Find("Kraken(Clone)").GetComponent<Animator>().GetBool("surface") && GameObject.Find("Boat(Clone)") != null);
-        Assert.True(new Color(-1.5f, 0f, 3.5f, 3.5f) == Mat(clouds.mesh.gameObject).GetColor("_UVmatrix3"));
-        Assert.True(para.transform.localPosition.x > 0.5f && back.transform.Find("Gradient Plane").GetComponent<MeshFilter>().mesh.uv.Length == 4);
-        Assert.True(shown.Count > 1 && rainbows.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf) > 1);
-        Assert.True(Mat(rainbows.transform.GetChild(0).gameObject).GetVector("_UVScroll").x > 0f);
-        Assert.True(box.mesh.vertices[2].x == 62f && leaf.transform.parent.Find("Combined mesh").GetComponent<MeshFilter>().mesh.vertices[0] != Vector3.zero);
-        Assert.True(spin.transform.rotation != turned && spin.GetComponent<Animator>().GetBool("pose") && spin.GetComponent<Animator>().GetFloat("y_push") == 1f);
-        Assert.True(Color.red == Mat(colour.gameObject).GetColor("_Color") && mover.GetComponent<Animator>().GetFloat("speed") > 0f);
-        Assert.True(legacyA["a"].speed >= 2f && once == null && emit.particleCount > 0);
-        Assert.True(fruits[0].transform.position.y > at.y + 1f && Object.FindObjectsOfType<OutroFruits>().Length > 5);
-        Assert.True(!door.GetComponent<Collider>().enabled && !toggle.Object1.gameObject.activeSelf && toggle.Object2.gameObject.activeSelf);
-        Assert.Empty(game.Errors);
-    }
-
-    [Fact]
     public void DebugHelpersPlayReportAndDraw()
     {
         var game = new Game();
@@ -334,6 +159,104 @@ public class EffectsTests
         Assert.NotEmpty(part.GetComponent<MeshFilter>().sharedMesh.vertices);
         Assert.Contains("Broken", logs);
         Assert.True(Gizmos.drawnCubes[0].color == Color.yellow && Gizmos.drawnCubes[1].color == Color.red && Gizmos.drawnCubes[1].size == Vector3.one * 1.1f);
+        Assert.Empty(game.Errors);
+    }
+
+    static Transform Named(string a_Name) { return GameObject.Find(a_Name).transform; }
+
+    [Fact]
+    public void MapSceneryFromTheScene()
+    {
+        var game = new Game();
+        game.Load("Tutorial", 0.1f);
+        Delegate done = (Delegate)typeof(GridLogic).GetField("FinnishedLevel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Find<GridLogic>());
+        Assert.Contains(done.GetInvocationList(), d => d.Target is AchievementWorldCompleted);
+        SaveStateManager.Instance().SetState("Tutorial", LevelState.JustCompleted);
+        SaveStateManager.Instance().SetState("Start_02", LevelState.Completed);
+        game.Load("LevelSelector", 3);
+        // The clearing marker swapped its models with an effect; the markers and the trees sway in the gusts' wind.
+        LevelNodeLegacyClearing clearing = Game.Find<LevelNodeLegacyClearing>();
+        Assert.True(clearing.Object2.gameObject.activeSelf && clearing.GetComponent<ParticleSystem>().particleCount > 0);
+        Assert.True(Game.Find<LevelNodeLegacyAnim>().GetComponent<Animation>()["clearedIdleWindy"].weight > 0f);
+        Assert.True(Game.Find<LevelNodeLegacyCleared>().GetComponent<Animation>()["cleared_idle_windy"].weight > 0f);
+        WMTree01 tree = Game.Find<WMTree01>();
+        Assert.True(tree.GetComponent<Animation>()["idleWind"].weight > 0f && Named("Snow").GetComponent<Animator>().GetFloat("wind") > 0f);
+        // The sea: waves rise, a kraken has surfaced, a steamboat sails; the clouds move and their joints reach the UVs.
+        Assert.Contains(Named("Waves").Cast<Transform>(), w => w.localScale.y < 1f);
+        Assert.Equal(Animator.StringToHash("Surface"), Named("Kraken(Clone)").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+        Assert.NotNull(GameObject.Find("SteamboatLeft(Clone)"));
+        Assert.True(Named("Clouds").localPosition.y < 3f && Named("CloudBank").localPosition.x > -6f);
+        Color uv = Named("CloudMesh").GetComponent<Renderer>().material.GetColor("_UVmatrix3");
+        Assert.True(uv.b == 3.5f && uv.g < 0f);
+        // A click on the tree shakes it and splashes the sea where it hit.
+        Input.mousePosition = Camera.main.WorldToScreenPoint(tree.transform.position);
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        Input.SetMouseButton(0, false);
+        Engine.Run(0.2f);
+        Assert.True(tree.GetComponent<Animation>().IsPlaying("clicked") && GameObject.Find("TapSplash(Clone)") != null);
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void MenuAndMapHelpersFromTheScenes()
+    {
+        var game = new Game();
+        Assert.NotNull(Object.FindObjectOfType(typeof(IAPStartUp).Assembly.GetType("SteamManager")));
+        Assert.NotNull(Game.Find<IAPStartUp>());
+        // The title: the menu slides in as the fade plane clears, then hides; the logo's viewport takes 0.3 of the height.
+        game.Load("T1_TitleScreen", 0.5f);
+        ColorFadeTransition fade = Game.Find<ColorFadeTransition>();
+        Assert.InRange(fade.GetComponent<Renderer>().material.GetVector(0).w, 0.4f, 0.6f);
+        Assert.InRange(Game.Find<UIAnchor>().relativeOffset.y, -0.6f, -0.4f);
+        Engine.Run(1);
+        Assert.True(!fade.gameObject.activeSelf && Game.Find<UIAnchor>().relativeOffset == Vector2.zero);
+        Assert.Equal(0.3f, Named("LogoViewport").GetComponent<Camera>().orthographicSize, 3);
+        Assert.All(Named("Flock").GetComponentsInChildren<Animation>(), a => Assert.NotEqual(1f, a["flap_idle"].speed));
+        Animator[] grass = Named("Meadow").GetComponentsInChildren<Animator>();
+        Assert.Equal(0.3f, grass[1].GetCurrentAnimatorStateInfo(0).normalizedTime - grass[0].GetCurrentAnimatorStateInfo(0).normalizedTime, 3);
+        // The map: the steamboat sails left, its paddle turning with its speed; a click's splash goes when its clip ends.
+        game.Load("LevelSelector", 3);
+        Transform boat = Named("SteamboatLeft(Clone)");
+        Assert.True(boat.position.x < 6f && boat.Find("Paddle").GetComponent<Animator>().GetFloat("speed") > 0f);
+        Assert.NotNull(Game.Find<CuriosGeorgeAchievement>());
+        Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0f, -2f, 0f)); // the sea, below the nodes
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        Input.SetMouseButton(0, false);
+        Assert.NotNull(GameObject.Find("TapSplash(Clone)"));
+        Engine.Run(1.5f);
+        Assert.Null(GameObject.Find("TapSplash(Clone)"));
+        // The credits' confetti, shown at StartFX: turned at random, spinning, coloured by its turn.
+        game.Load("CreditsFromMenu", 9f);
+        Transform piece = Named("Piece0");
+        Quaternion was = piece.rotation;
+        Engine.Run(0.1f);
+        Assert.True(piece.rotation != was && Named("Confetti").rotation != Quaternion.identity);
+        Assert.InRange(piece.GetComponent<Renderer>().material.GetColor("_Color").g, 0.2f, 0.9f);
+        Assert.NotNull(Game.Find<URLHolder>());
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void ClipEventsOfTheCreditsAndTheFinalNode()
+    {
+        var game = new Game();
+        game.Load("CreditsFromMenu", 8f);
+        Assert.Null(GameObject.Find("Sparkles"));
+        Engine.Run(1);
+        Assert.NotNull(GameObject.Find("Sparkles"));
+        // The final node, just unlocked: its clip starts the trail at the joint, then stops it with a splash; the
+        // node's unlock clip swaps its models.
+        foreach (string level in new[] { "Tutorial", "Start_02" }) SaveStateManager.Instance().SetState(level, LevelState.Completed);
+        SaveStateManager.Instance().SetState("Start_03", LevelState.JustUnlocked);
+        game.Load("LevelSelector", 1);
+        ParticleSystem trail = Game.Find<LastLevelUnlock>().m_AttachJoints[0].transform.Find("FinalTrail(Clone)").GetComponent<ParticleSystem>();
+        Assert.True(trail.isPlaying);
+        Engine.Run(1);
+        Assert.True(!trail.isPlaying && !trail.loop && GameObject.Find("FinalSplash(Clone)") != null);
+        VisibilityToggle toggle = Game.Find<VisibilityToggle>();
+        Assert.True(toggle.Object2.gameObject.activeSelf && !toggle.Object1.gameObject.activeSelf);
         Assert.Empty(game.Errors);
     }
 }

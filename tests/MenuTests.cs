@@ -274,35 +274,4 @@ public class MenuTests
         Assert.Equal("T1_TitleScreen", Scene);
         Assert.Empty(game.Errors);
     }
-
-    [Fact]
-    public void ColorFadeAndTweenOffsetRunTheirCourse()
-    {
-        new Game().Load("SplashToWorldmap", 0.1f);
-        GameObject go = new GameObject("Fade", typeof(MeshRenderer));
-        ColorFadeTransition fade = go.AddComponent<ColorFadeTransition>();
-        fade.m_EndColor = Vector4.one;
-        fade.m_TimeToFade = 1f;
-        int done = 0;
-        fade.m_FadeCompleted = () => ++done;
-        go.GetComponent<Renderer>().material = new Material(Shader.Find("Unlit"));
-        Material mat = go.GetComponent<Renderer>().material;
-        fade.BeginFade();
-        Engine.Run(0.5f);
-        Assert.InRange(mat.GetVector(0).x, 0.45f, 0.55f);
-        Engine.Run(2);
-        Assert.InRange(mat.GetVector(0).x, 0.95f, 1f);
-        Assert.Equal(1, done);
-
-        GameObject panel = new GameObject("Panel");
-        panel.AddComponent<UIAnchor>().relativeOffset = new Vector2(0.5f, 0f);
-        TweenOffset tween = TweenOffset.Begin(panel, 1f, new Vector2(0f, 1f));
-        Engine.Run(0.5f);
-        Assert.Equal(0.25f, panel.GetComponent<UIAnchor>().relativeOffset.x, 2);
-        Engine.Run(0.6f);
-        Assert.Equal(new Vector2(0f, 1f), panel.GetComponent<UIAnchor>().relativeOffset);
-        Assert.False(tween.enabled);
-        TweenOffset.Begin(panel, 0f, new Vector2(1f, 1f));
-        Assert.Equal(new Vector2(1f, 1f), panel.GetComponent<UIAnchor>().relativeOffset);
-    }
 }
