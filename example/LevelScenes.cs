@@ -5,15 +5,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using static SceneKit;
 
-public static class LevelScenes
+public static partial class LevelScenes
 {
     /// <summary>The levels in lvlmapping.bin order, all of tile set T1.</summary>
     public static readonly string[] Names = { "Tutorial", "Start_02", "Start_03" };
 
     /// <summary>
     /// One character a cell, top row first: # wall, ^ spike, o fruit, % box, G goal, @ portal (the first two
-    /// are a pair), _ hole slot, ! fruit arrow hint (above a fruit), . empty; a bird is a letter a-f, its head the
-    /// capital.
+    /// are a pair), _ hole slot, ! fruit arrow hint (above a fruit), * plant (stands in a cell, blocks nothing),
+    /// . empty; a bird is a letter a-f, its head the capital.
     /// </summary>
     public static readonly Dictionary<string, string[]> Layouts = new Dictionary<string, string[]>
     {
@@ -27,7 +27,7 @@ public static class LevelScenes
         { "Start_02", new[] {
             "############",
             "#...^......#",
-            "#aAo.%.@...#",
+            "#aAo.%.@..*#",
             "######.#####",
             "#....@...G.#",
             "############" } },
@@ -37,7 +37,7 @@ public static class LevelScenes
             "##########################",
             "##########@..............#",
             "##########bbB%%.#.#......#",
-            "#........########.#......#",
+            "#........########.#.....*#",
             "#aaA.___.########^#...@..#",
             "#######################..#" } },
     };
@@ -116,12 +116,21 @@ public static class LevelScenes
         Animation anim = a_GO.AddComponent<Animation>();
         foreach ((string name, float length) in a_Clips)
         {
-            AnimationClip clip = new AnimationClip();
-            clip.name = name;
-            clip.length = length;
-            anim.AddClip(clip, name);
+            Clip(anim, name, length);
         }
         return anim;
+    }
+
+    /// <summary>A clip added to the animation under its name, looping or not, with events (function, time, int).</summary>
+    static AnimationClip Clip(Animation a_Anim, string a_Name, float a_Length, bool a_Loop = false, params (string, float, int)[] a_Events)
+    {
+        AnimationClip clip = new AnimationClip { name = a_Name, length = a_Length, wrapMode = a_Loop ? WrapMode.Loop : WrapMode.Default };
+        foreach ((string function, float time, int value) in a_Events)
+        {
+            clip.AddEvent(new AnimationEvent { time = time, functionName = function, intParameter = value });
+        }
+        a_Anim.AddClip(clip, a_Name);
+        return clip;
     }
 
     /// <summary>A tutorial hint: spawn, idle loop and despawn clips driven by TutorialLegacyAnims.</summary>
@@ -226,6 +235,7 @@ public static class LevelScenes
         box.m_PushedEffectGround = Fx("BoxPushedFX");
         box.m_PushedUpEffect = Fx("BoxPushedUpFX");
         box.m_GibPrefab = Fx("BoxGibFX");
+        BoxLattice(s_Box);
 
         foreach (KeyValuePair<string, string> p in PrefabPaths)
         {
@@ -310,6 +320,7 @@ public static class LevelScenes
                     case 'o': Place(s_Fruit, gridGO.transform, x, y); break;
                     case '%': Place(s_Box, gridGO.transform, x, y); break;
                     case '_': Go("Slot", gridGO.transform, x, y).AddComponent<WormPartGoalSlot>(); break;
+                    case '*': Plant(Occupier<StaticTransparentOccupier>(Go("Plant", gridGO.transform, x, y)).gameObject); break;
                     case '!':
                         GameObject arrow = Go("FruitArrow" + (arrows.Count + 1), gridGO.transform, x, y);
                         arrow.AddComponent<FoodArrow>();
@@ -326,7 +337,7 @@ public static class LevelScenes
             portals[i + 1].m_EndPoint = portals[i].gameObject;
         }
 
-        MakeCamera(w, h);
+        Scenery(a_Level, MakeCamera(w, h), w, h);
         Gui();
         if (a_Level == "Tutorial")
         {
@@ -349,6 +360,7 @@ public static class LevelScenes
     {
         GameObject go = Go("Goal", a_Grid, x, y);
         go.AddComponent<WormGoal>();
+        go.AddComponent<PlaySoundOnEnter>();
         GameObject fx = Go("GoalFX", go.transform, 0f, 0f, 0.1f);
         fx.transform.localScale = Vector3.one * 3f;
         fx.AddComponent<Animator>();
@@ -383,7 +395,7 @@ public static class LevelScenes
     }
 
     /// <summary>GameCamera: Camera, GameCameraMovement and the cloud transition, over the middle of the grid.</summary>
-    static void MakeCamera(int w, int h)
+    static GameObject MakeCamera(int w, int h)
     {
         GameObject go = Root("GameCamera", (w - 1) / 2f, (h - 1) / 2f, -10f);
         go.tag = "MainCamera";
@@ -395,7 +407,6 @@ public static class LevelScenes
         m.m_MinZoom = 1.5f;
         m.m_AnimTowardsSnakeFactor = 3f;
         m.m_SnakeGridHelper = Prefab("SnakeGridHelper");
-        m.m_FinnishedLevelEffect = Fx("LevelDoneFX");
         m.m_SnakeMouseMoveHelper = Prefab("MouseMoveHelper");
         Go("MovingArrow", m.m_SnakeMouseMoveHelper.transform).AddComponent<MeshRenderer>();
         m.m_UndoFailed = Fx("UndoFailedFX");
@@ -407,6 +418,7 @@ public static class LevelScenes
         sth.cloudPrefabUL = Prefab("CloudUL");
         sth.cloudPrefabUR = Prefab("CloudUR");
         sth.cloudPrefabLR = Prefab("CloudLR");
+        return go;
     }
 
     static void Button(string a_Name, Transform a_Parent, MonoBehaviour a_Target, string a_Method)

@@ -159,7 +159,7 @@ public static class Picture
 
     /// <summary>
     /// The character of the highest ranked thing in the cell: bird, box, fruit, spike, goal,
-    /// portal, slot, wall, other occupier. Things that fill no cell (no IOccupier, no goal) are
+    /// portal, slot, wall, plant or other occupier. Things that fill no cell (no IOccupier, no goal) are
     /// not drawn.
     /// </summary>
     static char Cell(GridLogic a_Grid, Point2DI a_Cell)
@@ -187,6 +187,7 @@ public static class Picture
             else if (go.GetComponent<Portal>() != null) { c = '@'; r = 4; }
             else if (go.GetComponent<WormPartGoalSlot>() != null) { c = '_'; r = 3; }
             else if (go.GetComponent<StaticOccupier>() != null) { c = '#'; r = 2; }
+            else if (go.GetComponent<StaticTransparentOccupier>() != null) { c = '*'; r = 1; }
             else if (go.GetComponent<IOccupier>() != null) { c = '?'; r = 1; }
             else { continue; }
             if (r > rank)
