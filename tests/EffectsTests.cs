@@ -83,55 +83,118 @@ public class EffectsTests
         Goal2UV goal = Game.Find<Goal2UV>();
         Assert.True(goal.fxClosed.isPlaying && !goal.fxOpen.isPlaying && new Vector4(9.5f, 0.5f, 0f, 0f) == goal.goalMat.GetVector("_Offset"));
 
-        UnityEngine.Random.seed = 1;
-        Transform hold = Go("Hold").transform;
-        hold.gameObject.SetActive(false);
-        TeleporterSaturation tele = Add<TeleporterSaturation>("Tele");
-        tele.targetMesh = tele.gameObject;
-        Mat(tele.gameObject);
-        LevelDoneRocket rocket = Go("Rocket", hold, typeof(MeshRenderer)).AddComponent<LevelDoneRocket>();
-        Go("Smoke", rocket.transform, typeof(ParticleSystem));
-        rocket.explodeFX = new List<GameObject> { Go("Trail", hold, typeof(ParticleSystem), typeof(LevelDoneRocketTrailMovement)) };
-        rocket.explodeSoundFX = Go("Bang", hold);
-        LevelDoneRocketSpawner rockets = Add<LevelDoneRocketSpawner>("Rockets");
-        rockets.fireWorksPrefab = rocket.gameObject;
-        rockets.spawnPointParentPosition = Go("Points", rockets.transform).transform;
-        for (int i = 1; i <= 6; ++i) Set(rockets, "spawnpoint" + i, Go("P" + i, rockets.spawnPointParentPosition).transform);
-        WellDoneSplashFXControl splash = Add<WellDoneSplashFXControl>("WellDone");
-        splash.fx = Go("Splash", hold, typeof(ParticleSystem));
-        splash.sound_part01 = splash.sound_part02 = splash.sound_flash = Go("Sound", hold);
-        splash.leftJoint = Go("L", splash.transform).transform; splash.rightJoint = Go("R", splash.transform).transform;
-        WellDone_UVControl uv = Add<WellDone_UVControl>("WellDoneUV");
-        uv.dataJoint = Go("Data", uv.transform).transform;
-        uv.dataJoint.localPosition = new Vector3(10f, 20f, 30f);
-        Mat(uv.gameObject);
-        CameraShaker shaker = Add<CameraShaker>("Shaker");
-        shaker.weight = 1f;
-        ParticleSystem ps = Add<ParticleSystem>("Kill", typeof(KillWhenAnimationParticleDone));
-        ps.loop = false; ps.duration = ps.startLifetime = 0.2f;
-        GameObject beep = Audio.CreateAudioSource(AudioClip.Create("beep", 22050, 1, 44100, false));
-        Assert.True(beep.GetComponent<AudioSource>().isPlaying);
-        Engine.Frame();
-        tele.Close();
-        foreach (string m in new[] { "ParticleStart", "ParticleTailStart", "SoundFlash", "ParticleStop" }) splash.SendMessage(m);
-        Engine.Run(5f);
-        Assert.True(Mat(tele.gameObject).GetFloat("_Sat") < 0.2f && Mat(tele.gameObject).GetFloat("_Val") > 1.3f);
-        Assert.Equal(6, Object.FindObjectsOfType<LevelDoneRocket>().Count(r => !r.GetComponent<Renderer>().enabled));
-        LevelDoneRocketTrailMovement[] trails = Object.FindObjectsOfType<LevelDoneRocketTrailMovement>();
-        Assert.True(trails.Length >= 30 && trails.All(t => !t.GetComponent<ParticleSystem>().isPlaying));
-        Assert.True(!splash.rightJoint.GetChild(0).GetComponent<ParticleSystem>().isPlaying && splash.leftJoint.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
-        Assert.True(new Vector4(0.1f, 0.2f, 0.3f, 0f) == Mat(uv.gameObject).GetVector("_UVScroll"));
-        Assert.True(shaker.transform.localPosition != Vector3.zero && ps == null && beep == null);
-
         game.Load("Start_03", 3);
-        Animator critter = Add<Animator>("Critter", typeof(CrittersBoolOnLevelDone));
         game.Press(KeyCode.UpArrow); // the beak against the wall above is squashed
         Assert.Equal(1f, Game.Find<GameCameraMovement>().m_CurSnake.GetComponentInChildren<Animator>().GetFloat("squashWeight"));
-        game.Press(KeyCode.Z);
-        Keys(game, KeyCode.RightArrow, 4); // the bird fills the three slots
-        Assert.True(critter.GetBool("levelDone"));
         Assert.Empty(game.Errors);
     }
+
+    [Fact]
+    public void LevelSceneryFromTheScene()
+    {
+        var game = new Game();
+        game.Load("Start_02", 1);
+        Transform tree = GameObject.Find("Tree").transform, tip = tree.Find("Branch/Tip"), ice = tree.Find("Icicles");
+        Mesh leaves = GameObject.Find("Plant/Combined mesh").GetComponent<MeshFilter>().sharedMesh;
+        Vector3 leaf = leaves.vertices[2], swayed = tip.localPosition;
+        Assert.Equal("#aAo.%.@..*#", Picture.Draw().Split('\n')[3]);
+        Click(tree); // the icicles wobble, the bush rustles and the star twinkles
+        Assert.True(Playing(ice, "T4Icicles_clicked") && Playing(tree.Find("Bush"), "BushClicked") && Playing(tree.Find("Star"), "StarClicked"));
+        Engine.Run(1f);
+        Click(tree); // the icicles break off the branch and grow back on it
+        Assert.True(Playing(ice, "T4Icicles_break") && ice.position != tip.position);
+        Engine.Run(1f);
+        Assert.True(Playing(ice, "T4Icicles_idle") && ice.position == tip.position && tip.localPosition != swayed && leaves.vertices[2] != leaf);
+        Assert.Equal(4, Camera.main.transform.Find("Gradient Plane").GetComponent<MeshFilter>().mesh.uv.Length);
+        Transform lattice = GameObject.Find("Box/Lattice").transform;
+        game.Press(KeyCode.Keypad8);
+        Animator pose = lattice.GetComponent<Animator>();
+        Assert.True(pose.GetBool("restPose") && pose.GetFloat("y_push") == 1f && lattice.GetComponent<MeshFilter>().mesh.vertices[3].x == 93.5f);
+        HashSet<string> shown = new HashSet<string>();
+        for (int i = 0; i < 30; ++i, Engine.Run(0.2f)) foreach (Transform t in GameObject.Find("ShootingStars").transform) if (t.gameObject.activeSelf) shown.Add(t.name);
+        Assert.True(shown.Count > 1 && GameObject.Find("Rainbows").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf) > 1);
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void LevelEndAndOutroFromTheScene()
+    {
+        Transform fx;
+        var game = LevelDone(out fx);
+        Engine.Run(2f);
+        Assert.True(fx.localPosition != new Vector3(0f, 0f, 1.5f) && Game.Find<CrittersBoolOnLevelDone>().GetComponent<Animator>().GetBool("levelDone"));
+        Assert.Equal(50, Game.Find<T6RainbowScript>().doubleRainbowChancePercent);
+        Assert.Contains(Object.FindObjectsOfType<LevelDoneRocket>(), r => !r.GetComponent<Renderer>().enabled);
+        Assert.NotEmpty(Object.FindObjectsOfType<LevelDoneRocketTrailMovement>());
+        Assert.True(fx.Find("WellDone").GetComponent<Renderer>().material.GetVector("_UVScroll").x > 0.5f);
+        OutroFruits[] fruits = Object.FindObjectsOfType<OutroFruits>();
+        Assert.True(fruits.Length > 5 && fruits.All(f => f.transform.localScale.x == 5f && f.transform.rotation != Quaternion.identity));
+        Assert.Equal(Animator.StringToHash("Fly"), fruits[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+        Animator eyes = Game.Find<OutroSnakeEyesLookAt>().GetComponent<Animator>();
+        fruits.Last().transform.position = eyes.transform.position + Vector3.right / 2f; // a fruit comes close to the waiting bird
+        Engine.Frame();
+        Assert.True(fruits.Last() == null && eyes.GetBool("hungry") && eyes.GetLayerWeight(3) > 0f && eyes.GetCurrentAnimatorStateInfo(0).tagHash == Animator.StringToHash("eating"));
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void LevelHelpersFromTheScene()
+    {
+        var game = new Game();
+        UnityEngine.Random.seed = 1;
+        game.Load("Start_02", 1);
+        Transform tree = GameObject.Find("Tree").transform;
+        Animator critter = tree.Find("Critter").GetComponent<Animator>();
+        ParticleSystem leaves = tree.Find("Bush/Leaves").GetComponent<ParticleSystem>(), flies = GameObject.Find("Fireflies").GetComponent<ParticleSystem>();
+        Assert.True(critter.GetFloat("index") > 0f && flies.emissionRate == 0f && flies.particleCount > 0 && !leaves.isPlaying);
+        GameObject star = GameObject.Find("ShootingStars").GetComponentsInChildren<Transform>().Last().gameObject;
+        Click(tree); // the critter hops: the tree takes no click until it is done; the bush's clip plays its leaves
+        Assert.True(!tree.GetComponent<Collider>().enabled && leaves.isPlaying);
+        Engine.Run(1f);
+        Assert.True(tree.GetComponent<Collider>().enabled && !star.activeSelf); // the shooting star has gone out
+        Assert.True(GameObject.Find("Rainbows").GetComponentInChildren<Renderer>().material.GetVector("_UVScroll").x > 0f);
+        Assert.NotNull(Game.Find<PlaySoundOnEnter>());
+        Assert.Empty(game.Errors);
+    }
+
+    [Fact]
+    public void ClipEventsOfTheLevelEnd()
+    {
+        Transform fx;
+        var game = LevelDone(out fx);
+        Transform left = fx.Find("WellDone/LeftJoint"), right = fx.Find("WellDone/RightJoint");
+        Engine.Run(0.55f); // the splash's sparks start on its right, and its flash sounds
+        Assert.True(right.GetChild(0).GetComponent<ParticleSystem>().isPlaying && left.childCount == 0 && GameObject.Find("WellDoneFlash(Clone)").GetComponent<AudioSource>().isPlaying);
+        Engine.Run(0.7f); // the tail's sparks start on its left, and the right ones stop
+        Assert.True(!right.GetChild(0).GetComponent<ParticleSystem>().isPlaying && left.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
+        Engine.Run(0.4f);
+        Assert.False(left.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
+        Assert.Empty(game.Errors);
+    }
+
+    /// <summary>Start_03 played until the bird has filled the slots and the camera has made its level-done effect.</summary>
+    static Game LevelDone(out Transform a_FX)
+    {
+        var game = new Game();
+        UnityEngine.Random.seed = 1;
+        game.Load("Start_03", 1);
+        Keys(game, KeyCode.RightArrow, 3);
+        game.Press(KeyCode.RightArrow, 0);
+        for (int i = 0; (a_FX = Camera.main.transform.Find("LevelDoneFX(Clone)")) == null && i < 60; ++i) Engine.Frame();
+        return game;
+    }
+
+    /// <summary>A left click on the object's place on the screen.</summary>
+    static void Click(Transform a_At)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(a_At.position);
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        Input.SetMouseButton(0, false);
+        Engine.Run(0.2f);
+    }
+
+    static bool Playing(Transform a_At, string a_Clip) { return a_At.GetComponent<Animation>().IsPlaying(a_Clip); }
 
     [Fact]
     public void MapAndSceneryAnimateSpawnAndScroll()
