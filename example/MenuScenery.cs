@@ -287,7 +287,7 @@ public static class MenuScenery
     }
 }
 
-/// <summary>Blank effect art of a map node: its particles play on the PlayFX message of the node's clearing.</summary>
+/// <summary>Blank effect art: its particles play on the PlayFX message that a map node's clearing or a level's icicles send.</summary>
 public class PlayFXArt : MonoBehaviour
 {
     void PlayFX()

@@ -22,6 +22,7 @@ public class Game
         MasterAudio.PlayedSounds.Clear();
         MasterAudio.MutedPlaylists.Clear();
         MasterAudio.MutedBuses.Clear();
+        UnityEngine.Random.seed = 1; // the scenery's random choices are the same each run
         Scenes.Start(Dir);
         Debug.Logged += (type, msg) => { if (type != LogType.Log) Errors.Add(type + ": " + msg); };
     }
