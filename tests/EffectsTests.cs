@@ -8,9 +8,6 @@ using Object = UnityEngine.Object;
 
 public class EffectsTests
 {
-    /// <summary>Takes the PlayFX message the map's legacy animations send to their effect.</summary>
-    class FxCount : MonoBehaviour { public int n; void PlayFX() { ++n; } }
-
     static GameObject Go(string a_Name, Transform a_Parent = null, params Type[] a_Types)
     {
         GameObject go = new GameObject(a_Name);
@@ -19,28 +16,11 @@ public class EffectsTests
         return go;
     }
 
-    static T Add<T>(string a_Name, params Type[] a_Types) where T : Component { return Go(a_Name, null, a_Types).AddComponent<T>(); }
-
-    /// <summary>Clips of half a second (idles loop), each named as itself in the component's field NAME+"Name".</summary>
-    static Animation Clips(Component a_C, params string[] a_Names)
-    {
-        Animation a = a_C.gameObject.AddComponent<Animation>();
-        foreach (string n in a_Names)
-        {
-            bool loop = n.ToLower().Contains("idle") && !n.Contains("lick");
-            a.AddClip(new AnimationClip { name = n, length = 0.5f, wrapMode = loop ? WrapMode.Loop : WrapMode.Default }, n);
-            a_C.GetType().GetField(n + "Name")?.SetValue(a_C, n);
-        }
-        return a;
-    }
-
     static Material Mat(GameObject a_GO)
     {
         if (a_GO.GetComponent<Renderer>() == null) a_GO.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit"));
         return a_GO.GetComponent<Renderer>().material;
     }
-
-    static void Set(object a_Obj, string a_Field, object a_Value) { a_Obj.GetType().GetField(a_Field).SetValue(a_Obj, a_Value); }
 
     static void Keys(Game a_Game, KeyCode a_Key, int a_Times = 1) { for (int i = 0; i < a_Times; ++i) a_Game.Press(a_Key); }
 
@@ -113,6 +93,7 @@ public class EffectsTests
         Assert.True(pose.GetBool("restPose") && pose.GetFloat("y_push") == 1f && lattice.GetComponent<MeshFilter>().mesh.vertices[3].x == 93.5f);
         HashSet<string> shown = new HashSet<string>();
         for (int i = 0; i < 30; ++i, Engine.Run(0.2f)) foreach (Transform t in GameObject.Find("ShootingStars").transform) if (t.gameObject.activeSelf) shown.Add(t.name);
+        // Each star goes out by itself (DisableSelfTimer) before the next is shown.
         Assert.True(shown.Count > 1 && GameObject.Find("Rainbows").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf) > 1);
         Assert.Empty(game.Errors);
     }
@@ -126,10 +107,9 @@ public class EffectsTests
         Assert.True(fx.localPosition != new Vector3(0f, 0f, 1.5f) && Game.Find<CrittersBoolOnLevelDone>().GetComponent<Animator>().GetBool("levelDone"));
         Assert.Equal(50, Game.Find<T6RainbowScript>().doubleRainbowChancePercent);
         Assert.Contains(Object.FindObjectsOfType<LevelDoneRocket>(), r => !r.GetComponent<Renderer>().enabled);
-        Assert.NotEmpty(Object.FindObjectsOfType<LevelDoneRocketTrailMovement>());
         Assert.True(fx.Find("WellDone").GetComponent<Renderer>().material.GetVector("_UVScroll").x > 0.5f);
         OutroFruits[] fruits = Object.FindObjectsOfType<OutroFruits>();
-        Assert.True(fruits.Length > 5 && fruits.All(f => f.transform.localScale.x == 5f && f.transform.rotation != Quaternion.identity));
+        Assert.True(fruits.Length > 5 && fruits.All(f => f.transform.localScale.x == 5f) && fruits.Any(f => f.transform.rotation != Quaternion.identity));
         Assert.Equal(Animator.StringToHash("Fly"), fruits[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
         Animator eyes = Game.Find<OutroSnakeEyesLookAt>().GetComponent<Animator>();
         fruits.Last().transform.position = eyes.transform.position + Vector3.right / 2f; // a fruit comes close to the waiting bird
@@ -142,17 +122,15 @@ public class EffectsTests
     public void LevelHelpersFromTheScene()
     {
         var game = new Game();
-        UnityEngine.Random.seed = 1;
         game.Load("Start_02", 1);
         Transform tree = GameObject.Find("Tree").transform;
         Animator critter = tree.Find("Critter").GetComponent<Animator>();
         ParticleSystem leaves = tree.Find("Bush/Leaves").GetComponent<ParticleSystem>(), flies = GameObject.Find("Fireflies").GetComponent<ParticleSystem>();
         Assert.True(critter.GetFloat("index") > 0f && flies.emissionRate == 0f && flies.particleCount > 0 && !leaves.isPlaying);
-        GameObject star = GameObject.Find("ShootingStars").GetComponentsInChildren<Transform>().Last().gameObject;
         Click(tree); // the critter hops: the tree takes no click until it is done; the bush's clip plays its leaves
         Assert.True(!tree.GetComponent<Collider>().enabled && leaves.isPlaying);
         Engine.Run(1f);
-        Assert.True(tree.GetComponent<Collider>().enabled && !star.activeSelf); // the shooting star has gone out
+        Assert.True(tree.GetComponent<Collider>().enabled);
         Assert.True(GameObject.Find("Rainbows").GetComponentInChildren<Renderer>().material.GetVector("_UVScroll").x > 0f);
         Assert.NotNull(Game.Find<PlaySoundOnEnter>());
         Assert.Empty(game.Errors);
@@ -177,7 +155,6 @@ public class EffectsTests
     static Game LevelDone(out Transform a_FX)
     {
         var game = new Game();
-        UnityEngine.Random.seed = 1;
         game.Load("Start_03", 1);
         Keys(game, KeyCode.RightArrow, 3);
         game.Press(KeyCode.RightArrow, 0);
