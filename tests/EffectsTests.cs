@@ -50,7 +50,7 @@ public class EffectsTests
     }
 
     [Fact]
-    public void LevelEffectsDriveAnimatorsMaterialsParticlesAndFireworks()
+    public void LevelEffectsDriveAnimatorsMaterialsAndParticles()
     {
         var game = new Game();
         game.Load("Tutorial", 3);
