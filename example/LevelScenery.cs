@@ -25,14 +25,6 @@ public static partial class LevelScenes
         return ps;
     }
 
-    /// <summary>A sound prefab: it plays once made and removes itself when done.</summary>
-    static GameObject Sound(string a_Name)
-    {
-        GameObject go = Prefab(a_Name, typeof(AudioSource), typeof(KillWhenAudioParticleDone));
-        go.GetComponent<AudioSource>().clip = AudioClip.Create(a_Name, 11025, 1, 44100, false);
-        return go;
-    }
-
     /// <summary>
     /// The camera's gradient background and level-done effect (with the outro in the final level), the sky and the tree.
     /// </summary>

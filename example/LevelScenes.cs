@@ -124,11 +124,7 @@ public static partial class LevelScenes
     /// <summary>A clip added to the animation under its name, looping or not, with events (function, time, int).</summary>
     static AnimationClip Clip(Animation a_Anim, string a_Name, float a_Length, bool a_Loop = false, params (string, float, int)[] a_Events)
     {
-        AnimationClip clip = new AnimationClip { name = a_Name, length = a_Length, wrapMode = a_Loop ? WrapMode.Loop : WrapMode.Default };
-        foreach ((string function, float time, int value) in a_Events)
-        {
-            clip.AddEvent(new AnimationEvent { time = time, functionName = function, intParameter = value });
-        }
+        AnimationClip clip = SceneKit.Clip(a_Name, a_Length, a_Loop, a_Events);
         a_Anim.AddClip(clip, a_Name);
         return clip;
     }
@@ -414,11 +410,7 @@ public static partial class LevelScenes
         m.m_UndoSucceeded = Fx("UndoSucceededFX");
         m.m_RestartLevel = Fx("RestartFX");
         m.m_GoalPointer = Prefab("GoalPointer", typeof(GoalPointerArt));
-        ScreenTransitionHandler sth = go.AddComponent<ScreenTransitionHandler>();
-        sth.cloudPrefabLL = Prefab("CloudLL");
-        sth.cloudPrefabUL = Prefab("CloudUL");
-        sth.cloudPrefabUR = Prefab("CloudUR");
-        sth.cloudPrefabLR = Prefab("CloudLR");
+        Clouds(go);
         return go;
     }
 

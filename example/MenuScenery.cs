@@ -15,17 +15,6 @@ public static class MenuScenery
         return r;
     }
 
-    /// <summary>A clip of a_Length seconds that sends each (time, function) event as it plays past it.</summary>
-    static AnimationClip Clip(string a_Name, float a_Length, params (float, string)[] a_Events)
-    {
-        AnimationClip clip = new AnimationClip { name = a_Name, length = a_Length };
-        foreach ((float time, string function) in a_Events)
-        {
-            clip.AddEvent(new AnimationEvent { time = time, functionName = function });
-        }
-        return clip;
-    }
-
     /// <summary>
     /// Legacy clips of a second on a_C's object, the first playing by itself (idles loop); each clip's name also
     /// goes into a_C's string field NAME + "Name" where it has one.
@@ -132,7 +121,7 @@ public static class MenuScenery
         GameObject unlocked = Prefabs.Find("NodeJustUnlocked").gameObject;
         Models(unlocked.AddComponent<VisibilityToggle>());
         GameObject unlock = Go("UnlockAnim", unlocked.transform);
-        unlock.AddComponent<Animator>().AddState("unlock", 0, 1f, "", false, Clip("node_unlock", 1f, (0.5f, "animEvent")));
+        unlock.AddComponent<Animator>().AddState("unlock", 0, 1f, "", false, Clip("node_unlock", 1f, false, ("animEvent", 0.5f, 0)));
         unlock.AddComponent<EventRelay>().eventToSend = "LevelNodeSwitch";
 
         // The final node's animator opens on LastLevelUnlock's allSkip or allCompleted flag, with a clip whose events
@@ -140,7 +129,7 @@ public static class MenuScenery
         Transform final = a_Map.GetChild(a_Map.childCount - 1).Find("FinalLevelAnim");
         Animator anim = final.GetComponent<Animator>();
         anim.AddState("locked", 0, 1f, "", true);
-        anim.AddState("opening", 0, 2f, "", false, Clip("final_open", 2f, (0.2f, "animEvent"), (1.5f, "animEvent2")));
+        anim.AddState("opening", 0, 2f, "", false, Clip("final_open", 2f, false, ("animEvent", 0.2f, 0), ("animEvent2", 1.5f, 0)));
         anim.AddState("open", 0, 1f, "", true);
         anim.AddTransition(0, "locked", "opening", "allCompleted");
         anim.AddTransition(0, "locked", "opening", "allSkip");
@@ -235,7 +224,7 @@ public static class MenuScenery
         fade.m_StartColor = new Vector4(0f, 0f, 0f, 1f);
         fade.m_TimeToFade = 1f;
         fade.m_FadeCompleted = () => plane.SetActive(false);
-        plane.AddComponent<Animation>().clip = Clip("title_intro", 1f, (0f, "BeginFade"));
+        plane.AddComponent<Animation>().clip = Clip("title_intro", 1f, false, ("BeginFade", 0f, 0));
 
         UIViewport port = Go("LogoViewport", a_Camera.transform).AddComponent<UIViewport>();
         port.topLeft = Go("LogoTopLeft", a_Gui.transform, -4f, 3.5f).transform;
@@ -257,7 +246,7 @@ public static class MenuScenery
     /// </summary>
     public static void Credits(GameObject a_FX)
     {
-        a_FX.AddComponent<Animation>().clip = Clip("credits_fx", 9f, (8.5f, "StartFX"));
+        a_FX.AddComponent<Animation>().clip = Clip("credits_fx", 9f, false, ("StartFX", 8.5f, 0));
         GameObject confetti = Go("Confetti", a_FX.transform, 0f, 1f);
         confetti.SetActive(false);
         RandomStartRotation turn = confetti.AddComponent<RandomStartRotation>();

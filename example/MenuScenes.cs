@@ -38,14 +38,10 @@ public static class MenuScenes
     }
 
     /// <summary>A one-shot effect prefab (a short burst and sound) that removes itself when both are done.</summary>
-    static GameObject Effect(string a_Name, bool a_Particles = true)
+    static GameObject Effect(string a_Name)
     {
-        GameObject go = Prefab(a_Name, typeof(KillWhenAudioParticleDone));
-        if (a_Particles)
-        {
-            Particles(go, false);
-        }
-        go.AddComponent<AudioSource>().clip = AudioClip.Create(a_Name, 11025, 1, 44100, false);
+        GameObject go = Sound(a_Name);
+        Particles(go, false);
         return go;
     }
 
@@ -106,11 +102,7 @@ public static class MenuScenes
         {
             go.AddComponent<UICamera>();
         }
-        ScreenTransitionHandler sth = go.AddComponent<ScreenTransitionHandler>();
-        sth.cloudPrefabLL = Prefab("CloudLL");
-        sth.cloudPrefabUL = Prefab("CloudUL");
-        sth.cloudPrefabUR = Prefab("CloudUR");
-        sth.cloudPrefabLR = Prefab("CloudLR");
+        Clouds(go);
         return go;
     }
 
@@ -358,7 +350,7 @@ public static class MenuScenes
         s_Late.Add(grid);
         grid.m_StartLevel = levels[0];
         grid.m_Selector = Prefab("Selector", typeof(MeshRenderer));
-        grid.sfx_selectorMove = Effect("SelectorMoveSound", false);
+        grid.sfx_selectorMove = Sound("SelectorMoveSound");
         grid.m_FinalLevel = levels[levels.Count - 1];
         grid.m_FinalRequiresCompleted = levels.GetRange(0, levels.Count - 1);
         MenuScenery.Map(map.transform);
@@ -427,7 +419,7 @@ public static class MenuScenes
         Particles(trail, true);
         trail.AddComponent<LevelDoneRocketTrailMovement>();
         fireworks.explodeFX = new List<GameObject> { trail };
-        fireworks.explodeSoundFX = Effect("FireworkSound", false);
+        fireworks.explodeSoundFX = Sound("FireworkSound");
         fireworks.areaSize = new Vector2(6f, 4f);
         fireworks.startTime = 5f;
 

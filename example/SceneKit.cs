@@ -48,6 +48,35 @@ public static class SceneKit
         return go;
     }
 
+    /// <summary>A clip of a_Length seconds, looping or not, whose events (function, time, int) playback sends.</summary>
+    public static AnimationClip Clip(string a_Name, float a_Length, bool a_Loop = false, params (string, float, int)[] a_Events)
+    {
+        AnimationClip clip = new AnimationClip { name = a_Name, length = a_Length, wrapMode = a_Loop ? WrapMode.Loop : WrapMode.Default };
+        foreach ((string function, float time, int value) in a_Events)
+        {
+            clip.AddEvent(new AnimationEvent { time = time, functionName = function, intParameter = value });
+        }
+        return clip;
+    }
+
+    /// <summary>A sound prefab: it plays once made and removes itself when done.</summary>
+    public static GameObject Sound(string a_Name)
+    {
+        GameObject go = Prefab(a_Name, typeof(AudioSource), typeof(KillWhenAudioParticleDone));
+        go.GetComponent<AudioSource>().clip = AudioClip.Create(a_Name, 11025, 1, 44100, false);
+        return go;
+    }
+
+    /// <summary>The camera's cloud transition, with four blank cloud prefabs.</summary>
+    public static void Clouds(GameObject a_Camera)
+    {
+        ScreenTransitionHandler sth = a_Camera.AddComponent<ScreenTransitionHandler>();
+        sth.cloudPrefabLL = Prefab("CloudLL");
+        sth.cloudPrefabUL = Prefab("CloudUL");
+        sth.cloudPrefabUR = Prefab("CloudUR");
+        sth.cloudPrefabLR = Prefab("CloudLR");
+    }
+
     /// <summary>Activates the scene's roots in creation order (their Awake and OnEnable run now).</summary>
     public static void ActivateRoots()
     {

@@ -229,11 +229,7 @@ public class EffectsTests
         Color uv = Named("CloudMesh").GetComponent<Renderer>().material.GetColor("_UVmatrix3");
         Assert.True(uv.b == 3.5f && uv.g < 0f);
         // A click on the tree shakes it and splashes the sea where it hit.
-        Input.mousePosition = Camera.main.WorldToScreenPoint(tree.transform.position);
-        Input.SetMouseButton(0, true);
-        Engine.Frame();
-        Input.SetMouseButton(0, false);
-        Engine.Run(0.2f);
+        Click(tree.transform);
         Assert.True(tree.GetComponent<Animation>().IsPlaying("clicked") && GameObject.Find("TapSplash(Clone)") != null);
         Assert.Empty(game.Errors);
     }
