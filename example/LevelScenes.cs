@@ -466,6 +466,7 @@ public static partial class LevelScenes
         t.camTutorial = Go("CamHints", go.transform);
         Hint("PanHint", t.camTutorial.transform, 5f, 3f);
         Hint("ZoomHint", t.camTutorial.transform, 6f, 3f);
+        t.camTutorial.SetActive(false);
         t.fruit1Arrow = a_Arrows[0];
         t.fruit2Arrow = a_Arrows[1];
         Point2DI fruit2 = new Point2DI(a_Arrows[1].transform.localPosition) + new Point2DI(0, -1);

@@ -10,10 +10,11 @@ public class CameraBackground : MonoBehaviour {
     // Use this for initialization
     void Start () 
     {
-        // Without a camera or material, no background plane is built.
+        // Without a camera or material, no background plane is built and Update stays off.
         if( !GetComponent<Camera>() || !mat)
         {
             Debug.LogError("must be assigned to a camera, and must have a material assigned");
+            enabled = false;
             return;
         }
        

@@ -64,8 +64,8 @@ public class CameraShaker : MonoBehaviour {
 				timer = 0;
 			}	
 		
-		//if the effect is enabled
-		if(weight != 0){
+		//if the effect is enabled, or until a stopped shake has settled back
+		if(weight != 0 || curShakeValue != Vector3.zero){
 			//MOVE CAMERA
 		    curShakeValue =  Vector3.MoveTowards(curShakeValue,nextTargetVal, speed*Time.deltaTime );
 		    transform.localPosition = (curPos)+curShakeValue;

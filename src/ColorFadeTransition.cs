@@ -26,7 +26,7 @@ public class ColorFadeTransition : IScreenTransition
 		if (m_CurTime > 0.0f)
 		{
 			// The lerp factor goes 0 to 1, e.g. 0.5 when half of a 2 s fade remains.
-			GetComponent<Renderer>().material.SetVector(0, Vector4.Lerp(m_StartColor, m_EndColor, (m_TimeToFade - m_CurTime) / m_TimeToFade));
+			GetComponent<Renderer>().material.SetVector("_Color", Vector4.Lerp(m_StartColor, m_EndColor, (m_TimeToFade - m_CurTime) / m_TimeToFade));
 			m_CurTime = Math.Max(m_CurTime - Time.deltaTime, 0.0f);
 		}
 		else if (m_CurTime == 0.0f)

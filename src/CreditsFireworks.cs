@@ -50,8 +50,7 @@ public class CreditsFireworks : MonoBehaviour {
 		trailCount = Random.Range (minTrailCount, maxTrailCount);
 		// Trails are spread evenly round the circle; 6 trails are 60 degrees apart.
 		anglePerTrail = 360.0f / trailCount;
-		// The speed is taken from fixed numbers, so trailSpeedRange has no effect here.
-		var trailSpeed = Random.Range (15.0f, 25.0f);
+		var trailSpeed = Random.Range (trailSpeedRange.x, trailSpeedRange.y);
 		var spawnPos = new Vector3(Random.Range (-areaSize.x, areaSize.x), Random.Range (-areaSize.y, areaSize.y), 0.0f)+ transform.position;
 		
 		for(int i =0; i< trailCount;i++)

@@ -109,13 +109,13 @@ public class DataTracker
 
         /// <summary>
         /// Writes this stamp and its children depth-first as nested Stamp elements. Times use a
-        /// 12-hour clock without AM/PM, so morning and evening look alike.
+        /// 12-hour clock with AM/PM.
         /// </summary>
         public void WriteOut(XmlTextWriter a_Writer)
         {
             a_Writer.WriteStartElement("Stamp"); //add stamp branch 
-            a_Writer.WriteAttributeString("StartTime", String.Format("{0:hh:mm:ss}", m_Created));
-            a_Writer.WriteAttributeString("EndTime", String.Format("{0:hh:mm:ss}", m_Ended ));
+            a_Writer.WriteAttributeString("StartTime", String.Format("{0:hh:mm:ss tt}", m_Created));
+            a_Writer.WriteAttributeString("EndTime", String.Format("{0:hh:mm:ss tt}", m_Ended ));
             a_Writer.WriteAttributeString("Event", m_Event);
 
             // Attribute names become XML attribute names and must be valid there and differ from

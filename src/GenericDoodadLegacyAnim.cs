@@ -41,13 +41,13 @@ public class GenericDoodadLegacyAnim : MonoBehaviour {
 		catch (System.Exception)	{}
 		try	{ idle2 = GetComponent<Animation>()[idle2Name]; }
 		catch (System.Exception)	{}
-		// The speed and wrap settings share one try block, so if idle2 is null the click wrap mode
-		// is never set.
+		// The speed and wrap settings share one try block; the click wrap mode comes first, so a
+		// missing idle2 leaves it set.
 		try	{ 
 			clicked = GetComponent<Animation>()[clickedName]; 
+			clicked.wrapMode = WrapMode.Once;
 			idle.speed = idle1Speed;
 			idle2.speed = idle2Speed;
-			clicked.wrapMode = WrapMode.Once;
 		} 
 		catch (System.Exception)	{}
 		try	{ clicked2 = GetComponent<Animation>()[clicked2Name]; clicked2.wrapMode = WrapMode.Once; }

@@ -168,11 +168,10 @@ public class Goal2UV : MonoBehaviour
         goalParticleMat.SetVector("_Offset", new Vector4(this.transform.position.x - 0.5f, this.transform.position.y - 0.5f, 0f, 0f));
         goalParticleMat.SetVector("_Rotation", rotationMatrix);
 
-        // These wrap at 360 though they feed Sin as radians, so each phase jumps slightly when it
-        // wraps.
-        aCutoff1WrappedTime = Mathf.Repeat(aCutoff1WrappedTime + 0.7f * Time.deltaTime, 360.0f);
-        aCutoff2WrappedTime = Mathf.Repeat(aCutoff2WrappedTime + 1.4f * Time.deltaTime, 360.0f);
-        aCutoff3WrappedTime = Mathf.Repeat(aCutoff3WrappedTime + 2.9f * Time.deltaTime, 360.0f);
+        // These feed Sin as radians, so they wrap at 2π too.
+        aCutoff1WrappedTime = Mathf.Repeat(aCutoff1WrappedTime + 0.7f * Time.deltaTime, wrapTimeLimit);
+        aCutoff2WrappedTime = Mathf.Repeat(aCutoff2WrappedTime + 1.4f * Time.deltaTime, wrapTimeLimit);
+        aCutoff3WrappedTime = Mathf.Repeat(aCutoff3WrappedTime + 2.9f * Time.deltaTime, wrapTimeLimit);
 
         // The first cutoff stays in 0.1 to 0.3 and the others in 0.25 to 0.75.
         aCutoff1 = Mathf.Sin(aCutoff1WrappedTime) * 0.1f + 0.2f;

@@ -153,7 +153,7 @@ public class GridLogic : MonoBehaviour {
             GridEntry entry = m_Grid[occupied];
             entry.GOs.Add(t.gameObject);
             if (entry.CellEntered != null) {
-                entry.CellEntered(null, shapepoint, t.gameObject);
+                entry.CellEntered(null, occupied, t.gameObject);
             }
         }
         a_GO.SetActive(true);

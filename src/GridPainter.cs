@@ -37,6 +37,7 @@ public class GridPainter : MonoBehaviour
 		else if( a_Var == false && m_Obj != null )
 		{
 			Destroy( m_Obj );
+			Destroy( m_Mesh );
 			m_Obj = null;
 			m_Mesh = null;
 		}
@@ -73,10 +74,9 @@ public class GridPainter : MonoBehaviour
 		GridLogic logic = grid.GetComponent<GridLogic>();
 		int extentX = (int) logic.m_Width;
 		int extentY = (int) logic.m_Height;
-		// Integer division happens before the float conversion, so a width of 5 gives a center of
-		// 2, not 2.5.
-		float centerY = extentY / 2;
-		float centerX = extentX / 2;
+		// Half extents in floats, so a width of 5 gives a center of 2.5.
+		float centerY = extentY / 2.0f;
+		float centerX = extentX / 2.0f;
 
 		List< Vector3 > vertexBuffer = new List<Vector3>();
 		List< Vector3 > normalBuffer = new List<Vector3>();

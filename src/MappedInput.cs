@@ -111,11 +111,12 @@ public class MappedInput : PlayerActionSet
 		try
         {
             Utility.Log("Exists:" + PlatformSpecific.File.Exists(a_File));
-            Stream stream = PlatformSpecific.File.Open(a_File);
-            BinaryReader reader = new BinaryReader(stream);
-            string decodedData = reader.ReadString();
-            Load(decodedData);
-            stream.Close();
+            using (Stream stream = PlatformSpecific.File.Open(a_File))
+            {
+                BinaryReader reader = new BinaryReader(stream);
+                string decodedData = reader.ReadString();
+                Load(decodedData);
+            }
 		}
 		catch( Exception error )
 		{
@@ -131,10 +132,11 @@ public class MappedInput : PlayerActionSet
 	{
         try
         {
-            Stream strm = PlatformSpecific.File.CreateTmp(MappingsFile);
-            BinaryWriter writer = new BinaryWriter(strm);
-            writer.Write(Save());
-            strm.Dispose();
+            using (Stream strm = PlatformSpecific.File.CreateTmp(MappingsFile))
+            {
+                BinaryWriter writer = new BinaryWriter(strm);
+                writer.Write(Save());
+            }
             PlatformSpecific.File.TmpSwap(MappingsFile);
         }
         catch (Exception error)

@@ -73,6 +73,7 @@ public class SaveStateManager
             string level = reader.ReadString();
             m_LevelToTileset[level] = reader.ReadString();
         }
+        r.Dispose();
         // The save layout here must match Save field for field: camera vector, last level, last
         // tileset, level states as Int16, value map, step, then length-prefixed state blobs.
         try

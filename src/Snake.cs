@@ -584,13 +584,13 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 		// Updates the animator right away so the new piece shows its first frame this frame, not
 		// one frame late.
 		l_NewBody.GetComponent<VertexAnimator>().Update();
-		m_PreviousConfig[m_PreviousConfig.Count-1] = l_MPosToTPos;
 
 		// tail manipulation
 		GameObject l_Tail = m_BodyParts[m_BodyParts.Count-1];
 		l_MPos.z = (m_BodyParts.Count-1) * m_ZOffset +m_SnakeZOffset;
 		l_Tail.transform.localPosition = l_MPos;
 		l_MPosToTPos = ClassifyPosition((Vector3)l_TPos, l_MPos, (Vector3)l_NTHPos);
+		m_PreviousConfig[m_PreviousConfig.Count-1] = l_MPosToTPos;
 		l_Tail.BroadcastMessage("Pose", "straight_to_"+ l_MPosToTPos);
 		l_RotDelta = l_TPos - l_MPos;
 		l_Tail.transform.localRotation = Quaternion.AngleAxis(Mathf.Atan2(l_RotDelta.Y, l_RotDelta.X) * Mathf.Rad2Deg, Vector3.forward);
@@ -901,7 +901,6 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 			if(l_GL.TryMoveNewShape(gameObject, l_Position, new Point2DI(a_Direction), l_NewShape))
 			{
 				PerformMove(a_Direction, l_Shape);
-				Instantiate(m_MoveEffect, transform.position, Quaternion.identity);
 				return true;
 			}
 		}

@@ -127,15 +127,18 @@ public class SnakeHead : MonoBehaviour
 					float angle = (Mathf.Atan2(a_RelDist.y, a_RelDist.x) + 2.0f * Mathf.PI) %  (2.0f * Mathf.PI); // 0 - 2Pi
 					angle = angle * (1.0f/(2.0f*Mathf.PI)); // 0 - 1
                     float current = stateInfo.normalizedTime;
+                    // The clip is one full turn: the target is moved by whole turns to within half a
+                    // turn of the current time, so the head turns the short way across 0.
+                    angle += Mathf.RoundToInt(current - angle);
                     // Inside 0.01 of the target the clip snaps to it; farther away it eases by
                     // m_LookAtSpeed each frame.
                     if(Mathf.Abs(angle-current) < 0.01f)
                     {
-					    animator.Play("LookAround", 3, angle);
+					    animator.Play("LookAround", 3, Mathf.Repeat(angle, 1f));
                     }
                     else
                     {
-					    animator.Play("LookAround", 3, Mathf.Lerp(current, angle, m_LookAtSpeed));
+					    animator.Play("LookAround", 3, Mathf.Repeat(Mathf.Lerp(current, angle, m_LookAtSpeed), 1f));
                     }
 				}
 			}

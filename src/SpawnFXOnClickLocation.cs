@@ -29,8 +29,8 @@ public class SpawnFXOnClickLocation : MonoBehaviour {
 				}
 			}
 		}
-		// Also checked on the same frame, so mouse and touch input are handled separately.
-		if(Input.GetMouseButtonDown(0)) {
+		// A single touch already spawned above; the mouse press it may simulate is not counted again.
+		else if(Input.GetMouseButtonDown(0)) {
 			Ray tapRay = Camera.main.ScreenPointToRay(Input.mousePosition);
 			RaycastHit tapHit = new RaycastHit();
 							

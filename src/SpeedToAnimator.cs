@@ -24,7 +24,7 @@ public class SpeedToAnimator : MonoBehaviour {
         {
             anim = GetComponent<Animator>();
         }
-        prevPos = transform.position;
+        prevPos = transform.parent.localPosition;
     }
 	
 	// Update is called once per frame

@@ -73,7 +73,7 @@ public class T6RainbowScript : MonoBehaviour {
 		if(rainbowSpawnTime<=0) {
 			RainbowSpawn();
 			//Doublerainbow
-			if(Random.Range(0,100)<=doubleRainbowChancePercent&&doubleRainbowTimer>doubleRainBowMinWait) {
+			if(Random.Range(0,100)<doubleRainbowChancePercent&&doubleRainbowTimer>doubleRainBowMinWait) {
 				doubleRainbowSpawnOffset = Random.Range(doubleRainbowSpawnOffsetTime.x, doubleRainbowSpawnOffsetTime.y);
 				doubleRainBow = true;
 			}

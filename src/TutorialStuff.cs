@@ -72,7 +72,8 @@ public class TutorialStuff : MonoBehaviour
 		snakeStartPos = snake.transform.position;
 
 		moveAnims = moveTutorial.GetComponentsInChildren<Animation>();
-		camAnims = camTutorial.GetComponentsInChildren<Animation>();
+		// The camera hints may still be inactive here; Update activates them once the snake has moved.
+		camAnims = camTutorial.GetComponentsInChildren<Animation>(true);
 
 		foreach(Animation flasher in moveAnims)
 		{

@@ -80,9 +80,9 @@ public class VertexAnimationCache
                 }
                 catch (System.Exception e)
                 {
-                    // A failed clip is still registered below with whatever data it holds,
-                    // possibly none.
+                    // A failed clip is not registered.
                     Utility.Log("Fail: " + e.Message + " @ file: " + filename2);
+                    continue;
                 }
                 
                 string dir = Path.GetDirectoryName(filename2).Replace('\\', '/');

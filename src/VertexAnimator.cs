@@ -74,7 +74,8 @@ public class VertexAnimator : MonoBehaviour, IIsResolved
     {
         float time = Math.Min(a_Time, _GetLength(a_Anim));
         Mesh me = gameObject.GetComponent<MeshFilter>().mesh;
-        float frame = time / a_Anim.m_InverseFps;
+        // Each sample lasts m_SampleRate frames, as in the length.
+        float frame = time / (a_Anim.m_InverseFps * a_Anim.m_SampleRate);
         // Both indices are clamped to the last frame, so a time equal to the length stays in
         // range.
         int floor = Math.Min(Mathf.FloorToInt(frame), a_Anim.m_VertexCoords.Count - 1);
@@ -150,7 +151,7 @@ public class VertexAnimator : MonoBehaviour, IIsResolved
                         }
                     }
                 }
-                m_PlayingQueue.RemoveAt(0);
+                m_PlayingQueue.Remove(pd);
             }
         }
     }

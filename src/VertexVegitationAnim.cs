@@ -85,6 +85,20 @@ public class VertexVegitationAnim : MonoBehaviour
 			//we've grouped materials to their own list of combineInstances
 			foreach ( var m in materialToInstance.Keys )
 			{
+				// A combined mesh made before this one is swayed by a copy of these settings on it;
+				// the last one is swayed here.
+				if ( this.meshGo != null )
+				{
+					VertexVegitationAnim part = this.meshGo.AddComponent< VertexVegitationAnim >();
+					part.useMeshCombiner = false;
+					part.paintWhite = paintWhite;
+					part.speed = speed;
+					part.amplitude = amplitude;
+					part.scale = scale;
+					part.speed2 = speed2;
+					part.amplitude2 = amplitude2;
+					part.scale2 = scale2;
+				}
 				//create our new material2mesh utility object! (eg. an empty game object)
 				this.meshGo = new GameObject( "Combined mesh" ); 
 				
@@ -106,8 +120,6 @@ public class VertexVegitationAnim : MonoBehaviour
 			
 			
 			
-			// With several materials only the last combined object is animated, since meshGo is
-			// overwritten each loop.
 			msh = meshGo.GetComponent< MeshFilter >().mesh;
 			
 		}
@@ -133,8 +145,7 @@ public class VertexVegitationAnim : MonoBehaviour
         }
         else
         {
-            // A mesh without vertex colors gives an empty array here, and Update would then index
-            // past its end.
+            // A mesh without vertex colors gives an empty array here; Update then leaves it still.
             colors = msh.colors32;
         }
 
@@ -151,7 +162,7 @@ public class VertexVegitationAnim : MonoBehaviour
 
 		for (int i = 0; i < vertices.Length; i++) 
 		{
-			if (colors[i].a != 0) 
+			if (i < colors.Length && colors[i].a != 0) 
 			{
 				// Alpha 128 gives a blend of about 0.5, half the sway.
 				float blend = colors [i].a / 255.0f;

@@ -40,9 +40,8 @@ public class WMSteamboatManager : MonoBehaviour {
 		//1 in x chance of spawning a prefab
 		if ((Random.Range(1, spawnChanceOneIn+1)) == 1)
 		{
-			// The lower bound of 1 means the first child is never chosen; with one child the
-			// result is always 1 and nothing spawns.
-			steamBoatToUse = Random.Range(1, transform.childCount);
+			// Any child marker, the first included.
+			steamBoatToUse = Random.Range(0, transform.childCount);
 
 			//spawn selected prefab at position
 			int i = 0;

@@ -22,6 +22,8 @@ public class WMWind_Legacy : MonoBehaviour {
 		// halved, e.g. radius 3 at distance 2 gives 0.5.
 		wind = (Mathf.Clamp((windRadius - dist), 0.0f, 2.0f)) * 0.5f;
 		newWind = Mathf.Lerp(newWind, wind, 0.8f * Time.deltaTime);
+		// Cleared each step; OnTriggerStay sets it again while this object is still in a gust.
+		windRadius = 0.0f;
 	}
 	
 	void OnTriggerStay (Collider other)	{

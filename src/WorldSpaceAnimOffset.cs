@@ -62,7 +62,7 @@ public class WorldSpaceAnimOffset : MonoBehaviour {
 		animator = GetComponent<Animator>();
 
 		//for non-looping anims, immediately stop the anim	
-		if (nonLoopingStartState) { animator.StopPlayback(); }
+		if (nonLoopingStartState && animator) { animator.StopPlayback(); }
 		
 
 		if (animator)
@@ -94,7 +94,7 @@ public class WorldSpaceAnimOffset : MonoBehaviour {
 
 			else if (useRandomStateBlendTree)
 			{
-				// Float Range gives a non-integer blend index in 0..numberOfStates.
+				// Int Range gives a blend index in 0..numberOfStates-1.
 				curStateIndex = Random.Range(0, numberOfStates);
 				curStateIndexLerp = curStateIndex;
 
@@ -134,7 +134,7 @@ public class WorldSpaceAnimOffset : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Update assumes an Animator is present whenever these flags are set.
+	/// Update assumes an Animator is present whenever the blend-tree flag is set.
 	/// </summary>
 	void Update () {
 
@@ -152,7 +152,7 @@ public class WorldSpaceAnimOffset : MonoBehaviour {
 				int random = UnityEngine.Random.Range(0, 2);
 
 				//pick a new random adjacent stateInfo
-				if (random == 1 || (curStateIndex == 0))// already at the bottom loop
+				if ((random == 1 && curStateIndex < numberOfStates-1) || (curStateIndex == 0))// already at the bottom loop
 				{
 					curStateIndex = Mathf.Clamp(curStateIndex + 1, 0, numberOfStates);
 				}
@@ -186,7 +186,7 @@ public class WorldSpaceAnimOffset : MonoBehaviour {
 			}
 		}
 
-		if (nonLoopingStartState)
+		if (nonLoopingStartState && animator)
 		{
 			timer -= Time.deltaTime;
 

@@ -63,6 +63,17 @@ public class EffectsTests
         Assert.Equal(-0.26f, head.GetComponent<Renderer>().materials[0].GetColor("_UVmatrix").r, 3);
         Goal2UV goal = Game.Find<Goal2UV>();
         Assert.True(goal.fxClosed.isPlaying && !goal.fxOpen.isPlaying && new Vector4(9.5f, 0.5f, 0f, 0f) == goal.goalMat.GetVector("_Offset"));
+        // Woken and turned up, the head looks at bird b straight ahead (0 of its LookAround turn), then at the fruit
+        // behind to the right (0.68): it turns the short way, across 0.
+        Keys(game, KeyCode.Tab, 2);
+        game.Press(KeyCode.UpArrow);
+        SnakeHead look = head.GetComponent<SnakeHead>();
+        look.LookAt(GameObject.Find("GridLogic").GetComponentsInChildren<Snake>()[1].gameObject);
+        Engine.Run(1);
+        look.LookAt(Object.FindObjectsOfType<Food>().First(f => f.transform.localPosition.x == 4f).gameObject);
+        Engine.Run(0.05f);
+        float turn = anim.GetCurrentAnimatorStateInfo(3).normalizedTime % 1f;
+        Assert.True(turn > 0.8f || turn < 0.05f, "turn " + turn);
 
         game.Load("Start_03", 3);
         game.Press(KeyCode.UpArrow); // the beak against the wall above is squashed
@@ -224,7 +235,7 @@ public class EffectsTests
         // The sea: waves rise, a kraken has surfaced, a steamboat sails; the clouds move and their joints reach the UVs.
         Assert.Contains(Named("Waves").Cast<Transform>(), w => w.localScale.y < 1f);
         Assert.Equal(Animator.StringToHash("Surface"), Named("Kraken(Clone)").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
-        Assert.NotNull(GameObject.Find("SteamboatLeft(Clone)"));
+        Assert.NotNull(GameObject.Find("Steamboat(Clone)")); // the seeded draw picks the first marker, Dock
         Assert.True(Named("Clouds").localPosition.y < 3f && Named("CloudBank").localPosition.x > -6f);
         Color uv = Named("CloudMesh").GetComponent<Renderer>().material.GetColor("_UVmatrix3");
         Assert.True(uv.b == 3.5f && uv.g < 0f);
@@ -243,7 +254,7 @@ public class EffectsTests
         // The title: the menu slides in as the fade plane clears, then hides; the logo's viewport takes 0.3 of the height.
         game.Load("T1_TitleScreen", 0.5f);
         ColorFadeTransition fade = Game.Find<ColorFadeTransition>();
-        Assert.InRange(fade.GetComponent<Renderer>().material.GetVector(0).w, 0.4f, 0.6f);
+        Assert.InRange(fade.GetComponent<Renderer>().material.GetVector("_Color").w, 0.4f, 0.6f);
         Assert.InRange(Game.Find<UIAnchor>().relativeOffset.y, -0.6f, -0.4f);
         Engine.Run(1);
         Assert.True(!fade.gameObject.activeSelf && Game.Find<UIAnchor>().relativeOffset == Vector2.zero);

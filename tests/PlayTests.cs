@@ -12,6 +12,7 @@ public class PlayTests
     static GridLogic Grid => Game.Find<GridLogic>();
     static Snake Bird => Game.Find<GameCameraMovement>().m_CurSnake.GetComponent<Snake>();
     static Animator Head(Snake a_Bird) => a_Bird.GetComponentInChildren<SnakeHead>().GetComponent<Animator>();
+    static VertexAnimator Tail(Snake a_Bird) => a_Bird.GetComponentsInChildren<VertexAnimator>().First(v => v.m_AnimFolder.EndsWith("Tail"));
 
     /// <summary>Row y (0 at the bottom) of the picture's grid.</summary>
     static string Row(int a_Y)
@@ -104,6 +105,16 @@ public class PlayTests
         Assert.Equal("#.aaA..o..g#", Row(1));
         Assert.Equal(new[] { "0,0", "-1,0", "-2,0" }, IOccupier.GetShape(bird.gameObject).Select(p => p.X + "," + p.Y));
         Assert.Equal(3, bird.transform.GetChild(0).childCount);
+
+        // Bird b drops onto the first fruit and eats it turning down, its tail straight behind: the tail's next
+        // move starts from its own straight pose.
+        game = Play("Tutorial", "TRRD");
+        Assert.Equal("#aA.B..o..g#", Row(1));
+        Bird.BroadcastMessage("SetSpeed", 0.01f);
+        MeshFilter tail = Tail(Bird).GetComponent<MeshFilter>();
+        Assert.Equal(0f, tail.mesh.vertices[1].y); // the middle vertex: 0 straight, 0.25 left, -0.25 right
+        game.Press(KeyCode.RightArrow, 0);
+        Assert.Equal(0f, tail.mesh.vertices[1].y, 2);
         Assert.Empty(game.Errors);
     }
 
@@ -148,6 +159,14 @@ public class PlayTests
         Assert.True(Grid.IsResolved());
         Assert.Equal(1, Grid.CurrentStep);
         Assert.DoesNotContain(Bird.GetComponentsInChildren<VertexAnimator>(), v => v.Playing);
+
+        // A clip that a completion handler plays next is kept.
+        VertexAnimator tail = Tail(Bird);
+        string ended = null;
+        tail.m_AnyAnimationCompleted += a_Anim => { if (ended == null) { ended = a_Anim; tail.Play("straight_to_left", VertexAnimator.PlayMode.ToEnd); } };
+        game.Press(KeyCode.UpArrow, 0.3f);
+        Assert.StartsWith("straight_to_", ended);
+        Assert.True(tail.Playing);
         Assert.Empty(game.Errors);
     }
 
