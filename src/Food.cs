@@ -51,8 +51,8 @@ public class Food : MonoBehaviour, IIsResolved {
             // This instance is never destroyed here, unlike the burst effect.
             m_EatenFX_i = GameObject.Instantiate(m_EatenFX, transform.position, Quaternion.identity) as GameObject;
             Renderer[] r = m_EatenFX_i.GetComponentsInChildren<Renderer>(); // update the tint color of the fx particle to the fruit's color
-            foreach(Renderer i in r) {
-                i.material.SetColor("_TintColor",m_FruitColorForFX);
+            foreach(Renderer rend in r) {
+                rend.material.SetColor("_TintColor",m_FruitColorForFX);
             }
         }
     }
@@ -61,8 +61,8 @@ public class Food : MonoBehaviour, IIsResolved {
             && m_EatenInitialBurstFX_i == null) {
             m_EatenInitialBurstFX_i = GameObject.Instantiate(m_EatenInitialBurstFX, transform.position, Quaternion.identity) as GameObject;
             Renderer[] r = m_EatenInitialBurstFX_i.GetComponentsInChildren<Renderer>(); // again here we update the tint color of the particle effect to the fruit's color
-            foreach(Renderer i in r) {
-                i.material.SetColor("_TintColor",m_FruitColorForFX);
+            foreach(Renderer rend in r) {
+                rend.material.SetColor("_TintColor",m_FruitColorForFX);
             }
             // Only the burst is timed out, after three seconds.
             Destroy(m_EatenInitialBurstFX_i,3f); // destroy it after three seconds
@@ -75,13 +75,13 @@ public class Food : MonoBehaviour, IIsResolved {
             m_SpawnFXCircle_i = GameObject.Instantiate(m_SpawnFXCircle, transform.position, Quaternion.identity) as GameObject;
             // Only skinned mesh renderers of the circle are tinted.
             SkinnedMeshRenderer[] r = m_SpawnFXCircle_i.GetComponentsInChildren<SkinnedMeshRenderer>();
-            foreach (Renderer i in r) {
-                i.material.SetColor("_TintColor",m_FruitColorForFX); // same for these fire-burst effects
+            foreach (Renderer rend in r) {
+                rend.material.SetColor("_TintColor",m_FruitColorForFX); // same for these fire-burst effects
             }
             m_SpawnFX_i = GameObject.Instantiate(m_SpawnFX, transform.position, Quaternion.identity) as GameObject;
-            Renderer[] g = m_SpawnFX_i.GetComponentsInChildren<Renderer>();
-            foreach (Renderer i in g) {
-                i.material.SetColor("_TintColor",m_FruitColorForFX);
+            Renderer[] fxRenderers = m_SpawnFX_i.GetComponentsInChildren<Renderer>();
+            foreach (Renderer rend in fxRenderers) {
+                rend.material.SetColor("_TintColor",m_FruitColorForFX);
             }
         }
     }

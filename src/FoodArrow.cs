@@ -14,10 +14,10 @@ public class FoodArrow : MonoBehaviour
 	{
 		// The fruit this arrow points at is one cell below the arrow. The arrow stays hidden if no
 		// fruit is there.
-		GameObject m_Food = m_GL.WhatOccupies(m_GL.GetPosition(gameObject) + new Point2DI(0,-1)).Find(x => x.GetComponent<Food>() != null);
-		if(m_Food != null)
+		GameObject l_Food = m_GL.WhatOccupies(m_GL.GetPosition(gameObject) + new Point2DI(0,-1)).Find(x => x.GetComponent<Food>() != null);
+		if(l_Food != null)
 		{
-			m_Food.GetComponent<Food>().m_EatCallback += Eaten;
+			l_Food.GetComponent<Food>().m_EatCallback += Eaten;
 			gameObject.SetActive(true);
 		}
 		else

@@ -103,17 +103,17 @@ public class Portal : MonoBehaviour, IIsResolved, IGridEntryNotified {
             {
                foreach (Point2DI o in IOccupier.GetShape(a_Object))
                {
-                  Point2DI pp = o + endPoint + offset;
-                  Vector3 ppp = gl.transform.localToWorldMatrix.MultiplyPoint3x4((Vector3)pp);
+                  Point2DI farCell = o + endPoint + offset;
+                  Vector3 markerPos = gl.transform.localToWorldMatrix.MultiplyPoint3x4((Vector3)farCell);
                   // Markers are set at z -5 so they draw over the grid.
-                  ppp.z = -5.0f;
-                  if (!gl.CheckCellOnlyOccupy(a_Object, pp))
+                  markerPos.z = -5.0f;
+                  if (!gl.CheckCellOnlyOccupy(a_Object, farCell))
                   {
-                     Instantiate<GameObject>(m_FailedBlocked, ppp, Quaternion.identity);
+                     Instantiate<GameObject>(m_FailedBlocked, markerPos, Quaternion.identity);
                   }
                   else
                   {
-                     Instantiate<GameObject>(m_FailedNotBlocked, ppp, Quaternion.identity);
+                     Instantiate<GameObject>(m_FailedNotBlocked, markerPos, Quaternion.identity);
                   }
                }
             }

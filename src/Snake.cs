@@ -290,10 +290,10 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 	/// Returns true when this cell holds a point of interest with the entry's id, switching the
 	/// animation bool, "mood" and look target to it unless it is already the current target.
 	/// </summary>
-	bool CheckPOICell(GridLogic a_GL, Point2DI l_CellPosition, POIEntry l_POIEntry, float a_Idx)
+	bool CheckPOICell(GridLogic a_GL, Point2DI a_CellPosition, POIEntry a_POIEntry, float a_Idx)
 	{
-		GameObject l_POIGO = a_GL.WhatOccupies(l_CellPosition).Find(x => x.GetComponent<PointOfInterest>() != null);
-		if(l_POIGO != null && l_POIGO.GetComponent<PointOfInterest>().m_ID == l_POIEntry.m_ID)
+		GameObject l_POIGO = a_GL.WhatOccupies(a_CellPosition).Find(x => x.GetComponent<PointOfInterest>() != null);
+		if(l_POIGO != null && l_POIGO.GetComponent<PointOfInterest>().m_ID == a_POIEntry.m_ID)
 		{
 			// we're already looking at tyhis POI!
 			if(l_POIGO == m_CurPOIGO)
@@ -302,19 +302,19 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 			}
 
 			// new POI
-			if(m_CurrentPOI != null && m_CurrentPOI != l_POIEntry && m_CurrentPOI.m_AnimBool.Length != 0)
+			if(m_CurrentPOI != null && m_CurrentPOI != a_POIEntry && m_CurrentPOI.m_AnimBool.Length != 0)
 			{
 				Utility.RecurseApplyBool(false, m_CurrentPOI.m_AnimBool, transform);
 			}
 
-			if(l_POIEntry.m_AnimBool.Length != 0)
+			if(a_POIEntry.m_AnimBool.Length != 0)
 			{
-				Utility.RecurseApplyBool(true, l_POIEntry.m_AnimBool, transform);
+				Utility.RecurseApplyBool(true, a_POIEntry.m_AnimBool, transform);
 			}
 
 			RecurseApplyFloat(a_Idx, "mood", transform);
 
-			m_CurrentPOI = l_POIEntry;
+			m_CurrentPOI = a_POIEntry;
 			m_CurPOIGO = l_POIGO;
 			BroadcastMessage("LookAt", m_CurPOIGO);
 			return true;
@@ -380,10 +380,10 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 
 
 				// order our list of cells by length
-				IOrderedEnumerable<Point2DI> l_Cells3 = l_Cells.OrderBy(x => (x-l_OurPos).Length());
+				IOrderedEnumerable<Point2DI> l_OrderedCells = l_Cells.OrderBy(x => (x-l_OurPos).Length());
 
 
-				foreach(Point2DI l_CellPosition in l_Cells3)
+				foreach(Point2DI l_CellPosition in l_OrderedCells)
 				{
 					if(CheckPOICell(l_GL, l_CellPosition, l_POIEntry, l_Type+1))
 						return;
@@ -703,7 +703,7 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 
 		// head
 		GameObject l_GO = m_BodyParts[0];
-		String l_PrevFrameClassification = ClassifyPosition((Vector3)a_Direction, new Vector3(0,0,0), (Vector3)a_OldShape[1]);
+		String l_PrevFrameClassification = ClassifyPosition(a_Direction, new Vector3(0,0,0), (Vector3)a_OldShape[1]);
 		m_PreviousConfig[0] = l_PrevFrameClassification;
 		String l_Config = l_PrevFrameClassification + "_to_straight";
 
@@ -741,13 +741,13 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 
 	Transform FindGL(Transform a_Cur)
 	{
-		if(((Transform)a_Cur).GetComponent<GridLogic>() != null)
+		if(a_Cur.GetComponent<GridLogic>() != null)
 		{
 			return a_Cur;
 		}
 		else if(a_Cur.parent != null)
 		{
-			return FindGL(((Transform)a_Cur.parent));
+			return FindGL(a_Cur.parent);
 		}
 		return null;
 	}
@@ -762,18 +762,18 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 			double l_Angle = Math.Atan2(l_D.Y, l_D.X) + Math.Atan2(m_BeakDirection.Y, m_BeakDirection.X);
 			Vector3 dir = Quaternion.AngleAxis((float)l_Angle * Mathf.Rad2Deg, Vector3.forward) * Vector3.right;
 		   
-			GridLogic l_GL = FindGL((Transform)transform.parent).GetComponent<GridLogic>();
+			GridLogic l_GL = FindGL(transform.parent).GetComponent<GridLogic>();
 			Point2DI l_Position = l_GL.GetPosition(gameObject);
 
 
 			// Food in front of the beak keeps it unsquashed; otherwise it is squashed when that
 			// cell is our own body or not free.
-			bool l_BeakClear = !(bool)l_GL.WhatOccupies(dir + l_Position).Find(x => x.GetComponent<Food>() != null);
-			if(l_BeakClear)
+			bool l_SquashBeak = !(bool)l_GL.WhatOccupies(dir + l_Position).Find(x => x.GetComponent<Food>() != null);
+			if(l_SquashBeak)
 			{
-				l_BeakClear = l_Shape.Find(x => x.Equals(new Point2DI(dir))) != null || !l_GL.CheckCellOnlyOccupy(gameObject, dir + l_Position);
+				l_SquashBeak = l_Shape.Find(x => x.Equals(new Point2DI(dir))) != null || !l_GL.CheckCellOnlyOccupy(gameObject, dir + l_Position);
 			}
-			Utility.RecurseApplyBool(l_BeakClear, "SquashBeak", m_BodyParts[0].transform);
+			Utility.RecurseApplyBool(l_SquashBeak, "SquashBeak", m_BodyParts[0].transform);
 
 			Utility.RecurseApplyBool(!l_GL.CheckCellOnlyOccupy(gameObject, m_LastBehindTailLocal[m_LastBehindTailLocal.Count-1] + l_Position), "SquashTail", m_BodyParts[m_BodyParts.Count-1].transform);
 		}
@@ -938,9 +938,9 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 		GridLogic l_GL = FindGL(transform).GetComponent<GridLogic>();
 		l_GL.FinnishedLoad -= SkipExtraUndo;
 
-		GameObject l_CurrentGLfix = GameObject.Find("GameCamera");
-		GameCameraMovement l_GameCameraScriptfix = l_CurrentGLfix.GetComponent<GameCameraMovement>();
-		l_GameCameraScriptfix.SetCurColor(m_SnakeColor);
+		GameObject l_GameCamera = GameObject.Find("GameCamera");
+		GameCameraMovement l_GameCameraScript = l_GameCamera.GetComponent<GameCameraMovement>();
+		l_GameCameraScript.SetCurColor(m_SnakeColor);
 	}
 	
 	public void Update()
@@ -964,8 +964,8 @@ public class Snake : MonoBehaviour, IIsResolved, ISavesState, IGridEntryNotified
 					// step.
 					l_GL.CurrentStep = l_GL.CurrentStep; // this forces it to pop the undo
 					
-					GameObject l_CurrentGL = GameObject.Find("GameCamera");
-					GameCameraMovement l_GameCameraScript = l_CurrentGL.GetComponent<GameCameraMovement>();
+					GameObject l_GameCamera = GameObject.Find("GameCamera");
+					GameCameraMovement l_GameCameraScript = l_GameCamera.GetComponent<GameCameraMovement>();
 					l_GameCameraScript.SetCurColor(m_SnakeColor);
 					l_GL.FinnishedLoad -= SkipExtraUndo;
 				}

@@ -26,16 +26,16 @@ public class SnakeBody : MonoBehaviour
 	/// </summary>
 	public void Setup()
 	{
-		Texture a_Tex = GetComponent<Renderer>().material.GetTexture("_GradientTex");		
-		m_InvHalfTexWidth = 0.5f / (float)a_Tex.width;
-		m_InvTexHeight = 1.0f / (float)a_Tex.height;
+		Texture l_Tex = GetComponent<Renderer>().material.GetTexture("_GradientTex");		
+		m_InvHalfTexWidth = 0.5f / (float)l_Tex.width;
+		m_InvTexHeight = 1.0f / (float)l_Tex.height;
 		m_UV.x = m_InvHalfTexWidth;
 	}
 
 	public void Pose(string a_Anim)
 	{
-		VertexAnimator a_Animator = GetComponent<VertexAnimator>();
-		a_Animator.PoseAnim(a_Anim, a_Animator.GetLength(a_Anim));
+		VertexAnimator l_Animator = GetComponent<VertexAnimator>();
+		l_Animator.PoseAnim(a_Anim, l_Animator.GetLength(a_Anim));
 	}
 
 	/// <summary>
@@ -57,14 +57,14 @@ public class SnakeBody : MonoBehaviour
 	{
 		if(a_Current.GetComponent<Renderer>() != null)
 		{
-			foreach(Material a_Mat in a_Current.GetComponent<Renderer>().materials)
+			foreach(Material l_Mat in a_Current.GetComponent<Renderer>().materials)
 			{
-				a_Mat.SetVector("_ColorIdx", m_UV);
+				l_Mat.SetVector("_ColorIdx", m_UV);
 			}	
 		}
-		for(int a_ChildIdx = 0; a_ChildIdx < a_Current.childCount; a_ChildIdx++)
+		for(int l_ChildIdx = 0; l_ChildIdx < a_Current.childCount; l_ChildIdx++)
 		{
-			UpdateColorIdx(a_Current.GetChild(a_ChildIdx));
+			UpdateColorIdx(a_Current.GetChild(l_ChildIdx));
 		}
 	}
 

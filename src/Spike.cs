@@ -10,15 +10,15 @@ public class Spike : StaticOccupier, IIsResolved, IGridEntryNotified
 	/// </summary>
 	private void Entered(Point2DI a_From, Point2DI a_To, GameObject a_Object)
 	{
-		GridLogic a_Grid = transform.parent.GetComponent<GridLogic>();
-		if(a_To != null && a_To.Equals(a_Grid.GetPosition(gameObject)))
+		GridLogic l_Grid = transform.parent.GetComponent<GridLogic>();
+		if(a_To != null && a_To.Equals(l_Grid.GetPosition(gameObject)))
 		{
 			m_ToKill = a_Object;
-            Snake d = m_ToKill.GetComponent<Snake>();
-            if (d!=null)
+            Snake l_Snake = m_ToKill.GetComponent<Snake>();
+            if (l_Snake!=null)
             {
-                d.m_Killed = true;
-                d.TriggerKilled();
+                l_Snake.m_Killed = true;
+                l_Snake.TriggerKilled();
             }
 		}
 	}
@@ -45,16 +45,16 @@ public class Spike : StaticOccupier, IIsResolved, IGridEntryNotified
 
 	public void AddedGrid()
 	{
-		GridLogic a_Grid = transform.parent.GetComponent<GridLogic>();
+		GridLogic l_Grid = transform.parent.GetComponent<GridLogic>();
 
-		a_Grid.SubCellEntered(a_Grid.GetPosition(gameObject), Entered);
+		l_Grid.SubCellEntered(l_Grid.GetPosition(gameObject), Entered);
 	}
 
 	public void RemovedGrid()
 	{
-		GridLogic a_Grid = transform.parent.GetComponent<GridLogic>();
+		GridLogic l_Grid = transform.parent.GetComponent<GridLogic>();
 
-		a_Grid.UnSubCellEntered(a_Grid.GetPosition(gameObject), Entered);
+		l_Grid.UnSubCellEntered(l_Grid.GetPosition(gameObject), Entered);
 	}
 
 	private void Update()

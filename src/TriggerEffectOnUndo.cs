@@ -9,9 +9,9 @@ public class TriggerEffectOnUndo : MonoBehaviour
 	{
 		// Looks for a child named "Undo" below this object and attaches a new copy of the effect
 		// to it.
-		Transform a_Target = Utility.RecurseFind("Undo", transform);
+		Transform l_Target = Utility.RecurseFind("Undo", transform);
 
-		GameObject a_Effect = (GameObject)GameObject.Instantiate(m_Effect);
-		Utility.ReparentNoFuck(a_Effect.transform, a_Target.transform);
+		GameObject l_Effect = (GameObject)GameObject.Instantiate(m_Effect);
+		Utility.ReparentNoFuck(l_Effect.transform, l_Target.transform);
 	}
 }

@@ -36,15 +36,15 @@ public class TriggerStuckFoodUndo : MonoBehaviour
 
 	void Eaten(GameObject a_Snake)
 	{
-		List<Point2DI> a_Shape = IOccupier.GetShape(a_Snake);
+		List<Point2DI> l_Shape = IOccupier.GetShape(a_Snake);
 		// Fires only when the eating snake's cell list matches the configured shape in exact
 		// order.
-		if(a_Shape.Count == m_SnakeShapeToTrigger.Count && a_Shape.SequenceEqual(m_SnakeShapeToTrigger))
+		if(l_Shape.Count == m_SnakeShapeToTrigger.Count && l_Shape.SequenceEqual(m_SnakeShapeToTrigger))
 		{
-			Transform a_Target = Utility.RecurseFind("Undo", m_Camera.transform);
+			Transform l_Target = Utility.RecurseFind("Undo", m_Camera.transform);
 
-			GameObject a_Effect = (GameObject)GameObject.Instantiate(m_Effect);
-			Utility.ReparentNoFuck(a_Effect.transform, a_Target.transform);
+			GameObject l_Effect = (GameObject)GameObject.Instantiate(m_Effect);
+			Utility.ReparentNoFuck(l_Effect.transform, l_Target.transform);
 		}
 	}
 }

@@ -45,16 +45,16 @@ public class VisibleInArea : MonoBehaviour
 	/// </summary>
 	void Check()
 	{
-		Snake[] a_Snakes = FindObjectsOfType<Snake>();
-		foreach(Snake a_GO in a_Snakes)
+		Snake[] l_Snakes = FindObjectsOfType<Snake>();
+		foreach(Snake l_Snake in l_Snakes)
 		{
-			Vector3 a_Dist = Utility.Abs(a_GO.transform.localPosition - m_Point);
-			bool a_WithinBounds = true;
+			Vector3 l_Dist = Utility.Abs(l_Snake.transform.localPosition - m_Point);
+			bool l_WithinBounds = true;
 			for(int i = 0;i < 3;i++)
 			{
-				a_WithinBounds &= a_Dist[i] < m_HalfWidth[i];
+				l_WithinBounds &= l_Dist[i] < m_HalfWidth[i];
 			}
-			if(a_WithinBounds)
+			if(l_WithinBounds)
 			{
 				// Spawn and Despawn are sent only when visibility changes, not on every check.
 				if(!m_Visible)
