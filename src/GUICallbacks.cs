@@ -243,8 +243,8 @@ public class GUICallbacks : MonoBehaviour
 		{
 			return;
 		}
-		GameCameraMovement logic = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
-		logic.Move( new Vector3( -1.0f, 0.0f, 0.0f ) );
+		GameCameraMovement movement = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
+		movement.Move( new Vector3( -1.0f, 0.0f, 0.0f ) );
 	}
 
 	public void MoveRight()
@@ -253,8 +253,8 @@ public class GUICallbacks : MonoBehaviour
 		{
 			return;
 		}
-		GameCameraMovement logic = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
-		logic.Move( new Vector3( 1.0f, 0.0f, 0.0f ) );
+		GameCameraMovement movement = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
+		movement.Move( new Vector3( 1.0f, 0.0f, 0.0f ) );
 	}
 
 	public void MoveUp()
@@ -263,8 +263,8 @@ public class GUICallbacks : MonoBehaviour
 		{
 			return;
 		}
-		GameCameraMovement logic = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
-		logic.Move( new Vector3( 0.0f, 1.0f, 0.0f ) );
+		GameCameraMovement movement = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
+		movement.Move( new Vector3( 0.0f, 1.0f, 0.0f ) );
 	}
 
 	public void MoveDown()
@@ -273,8 +273,8 @@ public class GUICallbacks : MonoBehaviour
 		{
 			return;
 		}
-		GameCameraMovement logic = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
-		logic.Move( new Vector3( 0.0f, -1.0f, 0.0f ) );
+		GameCameraMovement movement = GameObject.Find( "GameCamera" ).GetComponent<GameCameraMovement>();
+		movement.Move( new Vector3( 0.0f, -1.0f, 0.0f ) );
 	}
 
 	/// <summary>

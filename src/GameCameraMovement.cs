@@ -179,15 +179,15 @@ public class GameCameraMovement : CameraMovementBase {
     }
 
     /// <summary>
-    /// Despite the name, this scales every mesh by a_Val rather than changing its alpha.
+    /// Scales every mesh below a_Cur by a_Val.
     /// </summary>
-    private void RecurseSetAlpha(Transform a_Cur,float a_Val) {
+    private void RecurseSetScale(Transform a_Cur,float a_Val) {
         MeshRenderer r = a_Cur.GetComponent<MeshRenderer>();
         if(r!=null) {
             a_Cur.localScale=Vector3.one*a_Val;
         }
         for(int i=0;i<a_Cur.childCount;i++) {
-            RecurseSetAlpha(a_Cur.GetChild(i),a_Val);
+            RecurseSetScale(a_Cur.GetChild(i),a_Val);
         }
     }
 
@@ -199,7 +199,7 @@ public class GameCameraMovement : CameraMovementBase {
         Transform arrow = cur.Find("MovingArrow");
         arrow.transform.localPosition = new Vector3(alpha, 0.0f, -2.0f); // equivalent to alpha in this case
         cur.localRotation = a_Rot;
-        RecurseSetAlpha(cur,alpha);
+        RecurseSetScale(cur,alpha);
     }
 
     private void GLFinnishedLoad() { // just wait a update with this, it looks prettier, less jittery. and the whole
@@ -288,8 +288,8 @@ public class GameCameraMovement : CameraMovementBase {
                 Ray r = cam.ScreenPointToRay(fing.position);
                 r.direction = m_Grid.transform.worldToLocalMatrix*r.direction;
                 r.origin = m_Grid.transform.worldToLocalMatrix.MultiplyPoint(r.origin);
-                Point2DI pt1 = new Point2DI(r.origin+r.direction*Math.Abs(1.0f/r.direction[2]*r.origin[2]));
-                List<GameObject> objList = grid.WhatOccupies(pt1);
+                Point2DI touchCell = new Point2DI(r.origin+r.direction*Math.Abs(1.0f/r.direction[2]*r.origin[2]));
+                List<GameObject> objList = grid.WhatOccupies(touchCell);
                 GameObject snk = objList.Find(x => x.GetComponent<Snake>() != null);
                 m_StartTouch=fing.position;
                 if(snk != null) {
@@ -305,11 +305,11 @@ public class GameCameraMovement : CameraMovementBase {
                 r.direction = m_Grid.transform.worldToLocalMatrix*r.direction;
                 r.origin = m_Grid.transform.worldToLocalMatrix.MultiplyPoint(r.origin);
                 Vector3 ptOnPlane = r.origin+r.direction*Math.Abs(1.0f/r.direction[2]*r.origin[2]);
-                Vector3 camHexas = (Vector3)grid.GetPosition(m_CurSnake.gameObject);
+                Vector3 snakeCell = (Vector3)grid.GetPosition(m_CurSnake.gameObject);
                 // A hold must be more than 0.7 cells away from the snake before it steers.
-                if(!m_Swiping && (ptOnPlane - camHexas).magnitude>0.7f) {//if we come from the swipe we expect that shit to be null - the success of a finger swipe invalidates a hold
+                if(!m_Swiping && (ptOnPlane - snakeCell).magnitude>0.7f) {//if we come from the swipe we expect that shit to be null - the success of a finger swipe invalidates a hold
                     Point2DI clicked = new Point2DI(ptOnPlane);
-                    Point2DI diff = (clicked-camHexas).Normalize();
+                    Point2DI diff = (clicked-snakeCell).Normalize();
                     if(!diff.Equals(new Point2DI(0,0))) {
                         m_CurSnake.GetComponent<Snake>().Move(diff);
                     }
@@ -399,15 +399,15 @@ public class GameCameraMovement : CameraMovementBase {
         DoTowardsPointer();
         // Clipped again because pan, zoom and the pointer code can move the camera.
         Clip();
-        GridLogic m_Level = m_Grid.GetComponent<GridLogic>();
+        GridLogic grid = m_Grid.GetComponent<GridLogic>();
         // Bird change, moves and undo wait until the grid has resolved.
-        if(!m_Level.IsResolved()) {
+        if(!grid.IsResolved()) {
             return;
         }
         if(MappedInput.Instance().m_ChangeBird.WasPressed) {
-            GameObject y = FindSnake(m_CurSnakeColor, 1);
-            if(y) {
-                SetSnake(y);
+            GameObject nextSnake = FindSnake(m_CurSnakeColor, 1);
+            if(nextSnake) {
+                SetSnake(nextSnake);
             }
         } else if(m_CurSnake&&!MappedInput.Instance().m_Accept.IsPressed&&MappedInput.Instance().m_Move.WasPressed) {
             Point2DI pt = new Point2DI((Vector3)(Vector2)MappedInput.Instance().m_Move).Normalize();
@@ -419,14 +419,14 @@ public class GameCameraMovement : CameraMovementBase {
         int stepChange = 0;
         if(MappedInput.Instance().m_Undo.WasPressed||Input.GetMouseButtonDown(2)) {
             // Undo stops at step 0; the middle mouse button also triggers it.
-            if(m_Level.CurrentStep>0) {
+            if(grid.CurrentStep>0) {
                 stepChange = -1;
                 m_GUI.SendMessage("UndoEffect",SendMessageOptions.DontRequireReceiver);
             }
         }
 
         if(stepChange != 0) {
-            m_Level.CurrentStep+=stepChange;
+            grid.CurrentStep+=stepChange;
         }
     }
     void Update() {

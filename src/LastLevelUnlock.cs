@@ -63,7 +63,7 @@ public class LastLevelUnlock : MonoBehaviour
 		
 		Animator animator = transform.GetChild(0).GetComponent<Animator>();
 		
-		int countSkipped = 0;
+		int countJustCompleted = 0;
 		int countTotal = 0;
 		for (int i = 0; i < m_Levels.Count; ++i)
 		{
@@ -78,13 +78,13 @@ public class LastLevelUnlock : MonoBehaviour
 				// Completed on this visit: its "Done" flag follows in Update after m_UnlockDelay.
 				m_JustCompleted.Add(i);
 				m_CurUnlockDelay = m_UnlockDelay;
-				++countSkipped;
+				++countJustCompleted;
 				continue;
 			}
 			// Likewise 1-based, e.g. the third level sets "3Skip".
 			animator.SetBool((i + 1) + "Skip", true);
 		}
-		if (countSkipped > 0 && countTotal == m_Levels.Count)
+		if (countJustCompleted > 0 && countTotal == m_Levels.Count)
 		{
 
 			m_CurUnlockAll = m_UnlockAllDelay;

@@ -26,18 +26,18 @@ public class LevelGrid : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		string state;
+		string selectedLevel;
 		// Returning from a level puts the selector on that level; otherwise it starts on
 		// m_StartLevel.
 		if (SaveStateManager.Instance().LastLevelLoaded.Length != 0 && SaveStateManager.Instance().LastLevelLoaded != "LevelSelector")
-			state = SaveStateManager.Instance().LastLevelLoaded;
+			selectedLevel = SaveStateManager.Instance().LastLevelLoaded;
 		else
-			state = m_StartLevel;
+			selectedLevel = m_StartLevel;
 
 		//
 		// Setup selector
 		//
-		Utility.Log(state);
+		Utility.Log(selectedLevel);
 		for (int i = 0; i < transform.childCount; ++i)
 		{
 			GameObject o = transform.GetChild(i).gameObject;
@@ -47,9 +47,9 @@ public class LevelGrid : MonoBehaviour
 				// Add to grid
 				m_Grid.Add(new Point2DI(o.transform.localPosition), o);
 				// Setup selector position
-				if (node.Level == state)
+				if (node.Level == selectedLevel)
 				{
-					// If no node matches state, no selector is created and GetSelected and
+					// If no node matches selectedLevel, no selector is created and GetSelected and
 					// SetSelected will fail on null.
 					FindObjectOfType<LevelSelectorCamera>().SetLookAt(o);
 					m_InstSelector = (GameObject)Instantiate(m_Selector, Vector3.zero, Quaternion.identity);

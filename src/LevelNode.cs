@@ -158,14 +158,14 @@ public class LevelNode : MonoBehaviour
 
         // The atlas has two columns: 0.25 for normal digits and 0.75 for completed ones.
         var chaChosen = a_Completed ? 0.75f : 0.25f;
-		Vector2[] list = new Vector2[4]
+		Vector2[] glyphUvs = new Vector2[4]
 		{
 			new Vector3(chaChosen - meterWidth, 1),
 			new Vector3(chaChosen + meterWidth, 1),
 			new Vector3(chaChosen - meterWidth, 1-0.0625f),
 			new Vector3(chaChosen + meterWidth, 1-0.0625f)
 		};
-		List<Vector2> uvs = new List<Vector2>(list);
+		List<Vector2> uvs = new List<Vector2>(glyphUvs);
 		// Negative indices offset by the +4 applied on each loop turn, so the first quad ends up
 		// as 0..3.
 		List<int> tris = new List<int>(new int[] { -4, -3, -2, -3, -1, -2 });
@@ -177,7 +177,7 @@ public class LevelNode : MonoBehaviour
 			if (i*4 == verts.Count)
 			{
 				// Add more verts
-				uvs.AddRange(list);
+				uvs.AddRange(glyphUvs);
 				verts.AddRange(verts.GetRange(verts.Count-4, 4));
 				tris.AddRange(tris.GetRange(tris.Count-6, 6));
 			}

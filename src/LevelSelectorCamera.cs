@@ -145,18 +145,18 @@ public class LevelSelectorCamera : CameraMovementBase
 		// time.
 		if (MappedInput.Instance().m_Move.WasPressed)
 		{
-			Point2DI val = new Point2DI((Vector2)MappedInput.Instance().m_Move);
+			Point2DI step = new Point2DI((Vector2)MappedInput.Instance().m_Move);
 			m_MouseSelect = false;
 			LevelGrid grid = m_Grid.GetComponent<LevelGrid>();
 			Point2DI cur = grid.GetSelected();
-			Point2DI next = cur + val;
+			Point2DI next = cur + step;
 			
-			GameObject ngrid = grid.GetCell(next);
+			GameObject nextCell = grid.GetCell(next);
 			// Locked, hidden or absent cells are skipped, so the selection never rests on a cell
 			// that cannot be started.
-			if (ngrid != null && ngrid.activeSelf && ngrid.GetComponent<LevelNode>().CurrentLevelState != LevelState.Locked)
+			if (nextCell != null && nextCell.activeSelf && nextCell.GetComponent<LevelNode>().CurrentLevelState != LevelState.Locked)
 			{
-				m_TargetLookAt = ngrid;
+				m_TargetLookAt = nextCell;
 				grid.SetSelected(next);
 			}
 			
@@ -165,8 +165,8 @@ public class LevelSelectorCamera : CameraMovementBase
 		if (MappedInput.Instance().m_Accept.WasPressed)
 		{
 			LevelGrid grid = m_Grid.GetComponent<LevelGrid>();
-			GameObject ngrid = grid.GetCell(grid.GetSelected());
-            StartLevel(ngrid);
+			GameObject selectedCell = grid.GetCell(grid.GetSelected());
+            StartLevel(selectedCell);
 			return;
 		}
 		
@@ -203,17 +203,17 @@ public class LevelSelectorCamera : CameraMovementBase
                 location = new Point2DI(ScreenToXYPlane(touch.position));
             }
 		}
-		LevelGrid grid1 = m_Grid.GetComponent<LevelGrid>();
+		LevelGrid levelGrid = m_Grid.GetComponent<LevelGrid>();
 		if (location != null)
 		{
-			GameObject obj = grid1.GetCell(location);
-			if (obj != null && obj.activeSelf)
+			GameObject cell = levelGrid.GetCell(location);
+			if (cell != null && cell.activeSelf)
 			{
-				LevelNode node = obj.GetComponent<LevelNode>();
+				LevelNode node = cell.GetComponent<LevelNode>();
 				// Relies on the LevelState order: every state after Locked can be started.
 				if( node != null && node.CurrentLevelState > LevelState.Locked)
 				{
-                    StartLevel(obj);
+                    StartLevel(cell);
 				}
 			}
 		}
@@ -221,15 +221,15 @@ public class LevelSelectorCamera : CameraMovementBase
         // With no click or tap, the cursor position is used for hover selection.
         if ( location == null)
 		{ location = new Point2DI(ScreenToXYPlane(Input.mousePosition)); }
-        if (m_MouseSelect && !location.Equals( grid1.GetSelected()))
+        if (m_MouseSelect && !location.Equals( levelGrid.GetSelected()))
 		{
-			GameObject obj = grid1.GetCell(location);
-			if (obj != null && obj.activeSelf)
+			GameObject cell = levelGrid.GetCell(location);
+			if (cell != null && cell.activeSelf)
 			{
-				LevelNode node = obj.GetComponent<LevelNode>();
+				LevelNode node = cell.GetComponent<LevelNode>();
 				if( (int)node.CurrentLevelState >= (int)LevelState.Unlocked)
 				{
-					grid1.SetSelected(location);
+					levelGrid.SetSelected(location);
 				}
 			}
 		}

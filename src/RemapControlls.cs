@@ -49,8 +49,8 @@ public class RemapControlls : MonoBehaviour
 		var bindings = MappedInput.Instance().Actions.First(x => x.Name == name).Bindings;
 
 		// Joins all binding names with spaces, e.g. two bindings "A" and "Space" give "A Space".
-		string temp = string.Join(" ", Array.ConvertAll(bindings.ToArray(), new Converter<BindingSource, string>(x => x.Name)));
-		Utility.RecurseFind("Bound", transform).gameObject.GetComponent<UILabel>().text = temp;
+		string boundText = string.Join(" ", Array.ConvertAll(bindings.ToArray(), new Converter<BindingSource, string>(x => x.Name)));
+		Utility.RecurseFind("Bound", transform).gameObject.GetComponent<UILabel>().text = boundText;
 
 		if (m_Menu != null)
 		{

@@ -124,14 +124,14 @@ public class SaveStateManager
         { Utility.Log("SaveState: " + error.Message); }
         
         /***FLATTENED VERSION***/
-        Stream r2 = PlatformSpecific.File.Open(Application.streamingAssetsPath + "/prefabs.bin");
-        reader = new BinaryReader(r2);
+        Stream prefabStream = PlatformSpecific.File.Open(Application.streamingAssetsPath + "/prefabs.bin");
+        reader = new BinaryReader(prefabStream);
         try
         {
-            while (r2.Position != r2.Length)
+            while (prefabStream.Position != prefabStream.Length)
             {
-                string key = (string)reader.ReadString();
-                string val = (string)reader.ReadString();
+                string key = reader.ReadString();
+                string val = reader.ReadString();
                 m_Flattened.Add(key, val);
 
             }
@@ -140,7 +140,7 @@ public class SaveStateManager
         {
             Utility.Log("Flattened: " + error.Message);
         }
-        if (((Stream)r2) != null) ((Stream)r2).Dispose();
+        if (prefabStream != null) prefabStream.Dispose();
         /***END FLATTENED***/
     }
 

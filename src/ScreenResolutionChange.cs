@@ -33,14 +33,14 @@ public class ScreenResolutionChange : MonoBehaviour
     {
         // Reads the selection every frame; anything that does not split into exactly two parts
         // leaves the previous width and height in place.
-        string[] array = this.popupList.selection.Split(new string[]
+        string[] parts = this.popupList.selection.Split(new string[]
         {
             "x"
         }, StringSplitOptions.None);
-        if (array.Length == 2)
+        if (parts.Length == 2)
         {
-            this.selectedWidth = array[0];
-            this.selectedHeight = array[1];
+            this.selectedWidth = parts[0];
+            this.selectedHeight = parts[1];
         }
     }
 

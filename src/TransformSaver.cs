@@ -18,13 +18,13 @@ public class TransformSaver : MonoBehaviour, ISavesState
 	
 	public void Load(ref BinaryReader a_Source)
 	{
-		Vector3 a = new Vector3();
-		UnitySerialize.Load(ref a_Source, ref a);
-		gameObject.transform.localPosition = a;
-		UnitySerialize.Load(ref a_Source, ref a);
-		gameObject.transform.localScale = a;
-		Quaternion b = new Quaternion();
-		UnitySerialize.Load(ref a_Source, ref b);
-		gameObject.transform.localRotation = b;
+		Vector3 vec = new Vector3();
+		UnitySerialize.Load(ref a_Source, ref vec);
+		gameObject.transform.localPosition = vec;
+		UnitySerialize.Load(ref a_Source, ref vec);
+		gameObject.transform.localScale = vec;
+		Quaternion rot = new Quaternion();
+		UnitySerialize.Load(ref a_Source, ref rot);
+		gameObject.transform.localRotation = rot;
 	}
 }
