@@ -35,17 +35,17 @@ public static class Program
         while ((line = Console.ReadLine()) != null)
         {
             // Words, or "quoted words" for names with spaces.
-            string[] a = Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToArray();
-            if (a.Length == 0 || a[0].StartsWith("#"))
+            string[] words = Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToArray();
+            if (words.Length == 0 || words[0].StartsWith("#"))
             {
                 continue;
             }
             Console.WriteLine("> " + line.Trim());
-            if (a[0] == "quit")
+            if (words[0] == "quit")
             {
                 break;
             }
-            string error = Check(a) ?? Play(a);
+            string error = Check(words) ?? Play(words);
             if (error != null)
             {
                 Console.WriteLine(error);
@@ -81,37 +81,37 @@ public static class Program
     /// <summary>
     /// Checks a command's arguments and target before any frame runs; gives the fault or null.
     /// </summary>
-    static string Check(string[] a)
+    static string Check(string[] words)
     {
-        if (!s_Commands.TryGetValue(a[0], out var spec))
+        if (!s_Commands.TryGetValue(words[0], out var spec))
         {
             return null;
         }
-        if (a.Length - 1 < spec.Item1)
+        if (words.Length - 1 < spec.Item1)
         {
-            return "missing arguments: " + string.Join(" ", a);
+            return "missing arguments: " + string.Join(" ", words);
         }
-        for (int i = 1; i < a.Length && i <= spec.Item2.Length; ++i)
+        for (int i = 1; i < words.Length && i <= spec.Item2.Length; ++i)
         {
-            if (spec.Item2[i - 1] == 'n' && !float.TryParse(a[i], NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+            if (spec.Item2[i - 1] == 'n' && !float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out _))
             {
-                return "not a number: " + a[i];
+                return "not a number: " + words[i];
             }
         }
-        if (a[0] == "load" && !Application.CanStreamedLevelBeLoaded(a[1]))
+        if (words[0] == "load" && !Application.CanStreamedLevelBeLoaded(words[1]))
         {
-            return "no scene named " + a[1];
+            return "no scene named " + words[1];
         }
-        if (a[0] == "toggle" || a[0] == "pick" || a[0] == "send")
+        if (words[0] == "toggle" || words[0] == "pick" || words[0] == "send")
         {
-            GameObject go = GameObject.Find(a[1]);
+            GameObject go = GameObject.Find(words[1]);
             if (go == null)
             {
-                return "no active object named " + a[1];
+                return "no active object named " + words[1];
             }
-            if (a[0] == "toggle" && go.GetComponent<UIToggle>() == null || a[0] == "pick" && go.GetComponent<UIPopupList>() == null)
+            if (words[0] == "toggle" && go.GetComponent<UIToggle>() == null || words[0] == "pick" && go.GetComponent<UIPopupList>() == null)
             {
-                return a[1] + " has no " + (a[0] == "toggle" ? "UIToggle" : "UIPopupList");
+                return words[1] + " has no " + (words[0] == "toggle" ? "UIToggle" : "UIPopupList");
             }
         }
         return null;
@@ -122,91 +122,91 @@ public static class Program
         return float.Parse(a_S, CultureInfo.InvariantCulture);
     }
 
-    static Vector2 At(string[] a, int i)
+    static Vector2 At(string[] words, int i)
     {
-        return a.Length > i + 1 ? new Vector2(F(a[i]), F(a[i + 1])) : Vector2.zero;
+        return words.Length > i + 1 ? new Vector2(F(words[i]), F(words[i + 1])) : Vector2.zero;
     }
 
-    static int Button(string[] a, int i)
+    static int Button(string[] words, int i)
     {
-        return a.Length <= i ? 0 : a[i] == "right" ? 1 : a[i] == "middle" ? 2 : 0;
+        return words.Length <= i ? 0 : words[i] == "right" ? 1 : words[i] == "middle" ? 2 : 0;
     }
 
     /// <summary>
     /// Feeds one checked command in; gives a fault when it is no command. Every command but wait
     /// ends with one second of play.
     /// </summary>
-    static string Play(string[] a)
+    static string Play(string[] words)
     {
-        switch (a[0])
+        switch (words[0])
         {
             case "wait":
-                Engine.Run(F(a[1]));
+                Engine.Run(F(words[1]));
                 return null;
             case "key":
-                return PressKey(a[1], a.Length > 2 ? F(a[2]) : 0);
+                return PressKey(words[1], words.Length > 2 ? F(words[2]) : 0);
             case "mouse":
-                Input.mousePosition = At(a, 1);
+                Input.mousePosition = At(words, 1);
                 break;
             case "click":
-                Input.mousePosition = At(a, 1);
+                Input.mousePosition = At(words, 1);
                 Engine.Frame();
-                Input.SetMouseButton(Button(a, 3), true);
+                Input.SetMouseButton(Button(words, 3), true);
                 Engine.Frame();
-                Input.SetMouseButton(Button(a, 3), false);
+                Input.SetMouseButton(Button(words, 3), false);
                 break;
             case "drag":
-                Input.mousePosition = At(a, 1);
+                Input.mousePosition = At(words, 1);
                 Engine.Frame();
-                Input.SetMouseButton(Button(a, 5), true);
+                Input.SetMouseButton(Button(words, 5), true);
                 Engine.Frame();
-                int frames = Math.Max(1, (int)((a.Length > 6 ? F(a[6]) : 1) * 60));
+                int frames = Math.Max(1, (int)((words.Length > 6 ? F(words[6]) : 1) * 60));
                 for (int i = 1; i <= frames; ++i)
                 {
-                    Input.mousePosition = Vector2.Lerp(At(a, 1), At(a, 3), (float)i / frames);
+                    Input.mousePosition = Vector2.Lerp(At(words, 1), At(words, 3), (float)i / frames);
                     Engine.Frame();
                 }
-                Input.SetMouseButton(Button(a, 5), false);
+                Input.SetMouseButton(Button(words, 5), false);
                 break;
             case "scroll":
-                Input.SetAxis("Mouse ScrollWheel", F(a[1]));
+                Input.SetAxis("Mouse ScrollWheel", F(words[1]));
                 Engine.Frame();
                 Input.SetAxis("Mouse ScrollWheel", 0);
                 break;
             case "tap":
-                Fingers(new[] { At(a, 1) }, new[] { At(a, 1) }, 0);
+                Fingers(new[] { At(words, 1) }, new[] { At(words, 1) }, 0);
                 break;
             case "swipe":
-                Fingers(new[] { At(a, 1) }, new[] { At(a, 3) }, 10);
+                Fingers(new[] { At(words, 1) }, new[] { At(words, 3) }, 10);
                 break;
             case "pinch":
                 // Two fingers side by side about a centre; their distance goes from D1 to D2 while
                 // the centre moves by DX DY.
-                Vector2 from = new Vector2(F(a[3]) / 2, 0), to = new Vector2(F(a[4]) / 2, 0), end = At(a, 1) + At(a, 5);
-                Fingers(new[] { At(a, 1) - from, At(a, 1) + from }, new[] { end - to, end + to }, 10);
+                Vector2 from = new Vector2(F(words[3]) / 2, 0), to = new Vector2(F(words[4]) / 2, 0), end = At(words, 1) + At(words, 5);
+                Fingers(new[] { At(words, 1) - from, At(words, 1) + from }, new[] { end - to, end + to }, 10);
                 break;
             case "toggle":
-                UIToggle toggle = GameObject.Find(a[1]).GetComponent<UIToggle>();
+                UIToggle toggle = GameObject.Find(words[1]).GetComponent<UIToggle>();
                 toggle.value = !toggle.value;
                 break;
             case "pick":
-                GameObject.Find(a[1]).GetComponent<UIPopupList>().value = string.Join(" ", a, 2, a.Length - 2);
+                GameObject.Find(words[1]).GetComponent<UIPopupList>().value = string.Join(" ", words, 2, words.Length - 2);
                 break;
             case "load":
-                Application.LoadLevel(a[1]);
+                Application.LoadLevel(words[1]);
                 break;
             case "send":
-                if (a.Length > 3)
+                if (words.Length > 3)
                 {
-                    GameObject.Find(a[1]).SendMessage(a[2], Arg(a[3]));
+                    GameObject.Find(words[1]).SendMessage(words[2], Arg(words[3]));
                 }
                 else
                 {
-                    GameObject.Find(a[1]).SendMessage(a[2]);
+                    GameObject.Find(words[1]).SendMessage(words[2]);
                 }
                 break;
             default:
-                return PressKey(a[0], 0);
+                return PressKey(words[0], 0);
         }
         Engine.Run(1);
         return null;
