@@ -211,8 +211,8 @@ public class UndoSaveTests
         XElement level = root.Elements().Single(e => (string)e.Attribute("Event") == "Started level");
         Assert.Equal("Tutorial", (string)level.Attribute("Level"));
         Assert.Equal("Completed move 1,Completed move 2,Stepped 1", string.Join(",", level.Elements().Skip(1).Select(e => e.Attribute("Event").Value + " " + e.Attribute("Step").Value)));
-        Assert.NotEqual("12:00:00", (string)level.Attribute("EndTime"));
-        Assert.NotEqual("12:00:00", (string)root.Attribute("EndTime"));
+        Assert.NotEqual("12:00:00 AM", (string)level.Attribute("EndTime"));
+        Assert.NotEqual("12:00:00 AM", (string)root.Attribute("EndTime"));
     }
 
     [Fact]
