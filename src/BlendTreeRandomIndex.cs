@@ -11,7 +11,7 @@ public class BlendTreeRandomIndex : MonoBehaviour {
 		// The int overload excludes the maximum, so indices run from 0 to statesInBlendTree - 1.
 		float randomVal = UnityEngine.Random.Range(0,statesInBlendTree);
 		print(randomVal);
-		animator.SetFloat("index",(float)randomVal);
+		animator.SetFloat("index",randomVal);
 	}
 	
 	// Update is called once per frame

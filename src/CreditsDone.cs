@@ -33,11 +33,11 @@ public class CreditsDone : MonoBehaviour {
 
     public void Done()
     {
-        ScreenTransitionHandler sth = FindObjectOfType<ScreenTransitionHandler>() as ScreenTransitionHandler;
+        ScreenTransitionHandler sth = FindObjectOfType<ScreenTransitionHandler>();
 
-        string nextLevel = SaveStateManager.Instance().LastTileSetLoaded;
+        string lastTileSet = SaveStateManager.Instance().LastTileSetLoaded;
         // Returns to the title screen of the last tile set loaded, or T1 if none has been loaded
         // yet.
-        sth.FadeOut(nextLevel.Length > 0 ? nextLevel + "_TitleScreen" : "T1_TitleScreen", 0.1f);
+        sth.FadeOut(lastTileSet.Length > 0 ? lastTileSet + "_TitleScreen" : "T1_TitleScreen", 0.1f);
     }
 }

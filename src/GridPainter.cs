@@ -26,15 +26,15 @@ public class GridPainter : MonoBehaviour
 		SetEnabled( check );
 	}
 
-	private void SetEnabled( bool a_Var )
+	private void SetEnabled( bool a_Enabled )
 	{
 		// The null checks keep repeated toggles from building a second grid or destroying one
 		// twice.
-		if( a_Var == true && m_Obj == null )
+		if( a_Enabled == true && m_Obj == null )
 		{
 			EnableGrid();
 		}
-		else if( a_Var == false && m_Obj != null )
+		else if( a_Enabled == false && m_Obj != null )
 		{
 			Destroy( m_Obj );
 			Destroy( m_Mesh );

@@ -8,7 +8,7 @@ public class KillWhenAnimationParticleDone : MonoBehaviour
 {
   
   private Animator[] anims;
-  private AnimatorStateInfo asrc;
+  private AnimatorStateInfo stateInfo;
 
   // Use this for initialization
   void Start()
@@ -25,10 +25,10 @@ public class KillWhenAnimationParticleDone : MonoBehaviour
     float normalizedTime = 1;
     foreach (Animator anim in anims)
     {
-      asrc = anim.GetCurrentAnimatorStateInfo(0);
-      if(asrc.normalizedTime < normalizedTime)
+      stateInfo = anim.GetCurrentAnimatorStateInfo(0);
+      if(stateInfo.normalizedTime < normalizedTime)
       {
-        normalizedTime = asrc.normalizedTime;
+        normalizedTime = stateInfo.normalizedTime;
       }
     }
 

@@ -54,10 +54,10 @@ public class LevelDoneRocket : MonoBehaviour
 				// Copies are spread evenly around the circle, e.g. 8 trails are 45 degrees apart.
 				float angle = (anglePerTrail*i);
 				Quaternion rot = Quaternion.Euler( 0, 0, angle );
-				GameObject temp = (GameObject) GameObject.Instantiate( currentExplosion,
+				GameObject explosion = (GameObject) GameObject.Instantiate( currentExplosion,
 						transform.position, rot );
 			}
-			GameObject temp2 = (GameObject) GameObject.Instantiate( explodeSoundFX,
+			GameObject explosionSound = (GameObject) GameObject.Instantiate( explodeSoundFX,
 				transform.position, Quaternion.identity );
 			transform.gameObject.GetComponent<Renderer>().enabled = false;
 			ps = GetComponentInChildren<ParticleSystem>();

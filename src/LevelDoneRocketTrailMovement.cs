@@ -21,8 +21,8 @@ public class LevelDoneRocketTrailMovement : MonoBehaviour {
 	void Start () {
 		ps = GetComponent<ParticleSystem>();
 		// Adds up to plus or minus 10 percent of the speed, e.g. 30 becomes 27 to 33.
-		float tempRand = speed*0.1f;
-		speed += Random.Range(-tempRand,tempRand);
+		float speedSpread = speed*0.1f;
+		speed += Random.Range(-speedSpread,speedSpread);
 		startSpeed = speed;
 
 	}
@@ -47,8 +47,8 @@ public class LevelDoneRocketTrailMovement : MonoBehaviour {
 	public void SetSpeed(float newSpeed) {
 		// Fetches the particle system here too, since this can run before Start.
 		ps = GetComponent<ParticleSystem>();
-		float tempRand = newSpeed*0.1f;
-		speed = newSpeed + Random.Range(-tempRand,tempRand);
+		float speedSpread = newSpeed*0.1f;
+		speed = newSpeed + Random.Range(-speedSpread,speedSpread);
 		startSpeed = speed;
 	}
 }
