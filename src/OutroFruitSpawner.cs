@@ -27,8 +27,8 @@ public class OutroFruitSpawner : MonoBehaviour
             {
                 Vector3 startPos = new Vector3(Random.Range(bounds.x, bounds.z), Random.Range(bounds.y, bounds.w));
 
-                int m = Random.Range(0, fruits.Length);
-                GameObject fruits2 = (GameObject)Instantiate(fruits[m], startPos, Quaternion.identity);
+                int fruitIndex = Random.Range(0, fruits.Length);
+                GameObject fruit = (GameObject)Instantiate(fruits[fruitIndex], startPos, Quaternion.identity);
             }
         
     }
@@ -42,8 +42,8 @@ public class OutroFruitSpawner : MonoBehaviour
         {
             // Timed fruit appear 5 units past the right edge, off screen, at a random height.
             Vector3 startPos = new Vector3(bounds.z + 5, Random.Range(bounds.y, bounds.w));
-            int m = Random.Range(0, fruits.Length);
-            GameObject fruits2 = (GameObject)Instantiate(fruits[m], startPos, Quaternion.identity);
+            int fruitIndex = Random.Range(0, fruits.Length);
+            GameObject fruit = (GameObject)Instantiate(fruits[fruitIndex], startPos, Quaternion.identity);
             timer = 0;
         }
         timer += Time.deltaTime;
@@ -61,10 +61,10 @@ public class OutroFruitSpawner : MonoBehaviour
 		//give it a little padding
 		Vector2 buffer = new Vector2(0.2f, 0.2f);
 
-		Vector2 res = new Vector2(camera.transform.position.x, camera.transform.position.y) - (edge + buffer);
-		Vector2 res2 = new Vector2(camera.transform.position.x, camera.transform.position.y) + (edge + buffer);
+		Vector2 minCorner = new Vector2(camera.transform.position.x, camera.transform.position.y) - (edge + buffer);
+		Vector2 maxCorner = new Vector2(camera.transform.position.x, camera.transform.position.y) + (edge + buffer);
 
-		return new Vector4(res.x, res.y, res2.x, res2.y);
+		return new Vector4(minCorner.x, minCorner.y, maxCorner.x, maxCorner.y);
 	}
 
 }

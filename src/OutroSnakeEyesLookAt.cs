@@ -45,7 +45,7 @@ public class OutroSnakeEyesLookAt : MonoBehaviour
             if (closestFruit != Vector3.zero)
             {
                 hungry = true;
-                animator.SetLayerWeight(3, Mathf.Min((float)(1.0f), weight + (Time.deltaTime * m_BlendSpeed)));
+                animator.SetLayerWeight(3, Mathf.Min(1.0f, weight + (Time.deltaTime * m_BlendSpeed)));
 
                 Vector3 dir = Vector3.right;
                 // With dir fixed to Vector3.right the rotation angle is zero, so this only passes

@@ -99,32 +99,32 @@ public class SnakeHead : MonoBehaviour
 		if(animator.layerCount > 5)
 		{
 			AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(3);
-			float currentWeight2 = animator.GetLayerWeight(3);
+			float currentWeight = animator.GetLayerWeight(3);
 			// Looking is suppressed while the snake is asleep, eating or clicked; in those states
 			// the look layer's weight fades out instead.
 			if(m_LookAt != null && !animator.GetBool("sleeping") 
                 && stateInfoLayer0.tagHash != Animator.StringToHash("eating") 
                 && stateInfoLayer0.tagHash != Animator.StringToHash("clicked"))
 			{
-				Transform a_Snake = Utility.FindParentWithScript<Snake>(this.transform);
-				GridLogic a_Grid = Utility.FindParentWithScript<GridLogic>(a_Snake.transform).GetComponent<GridLogic>();
-				Vector3 a_SnakePos = (Vector3)a_Grid.GetPosition(a_Snake.gameObject);
-				Vector3 a_Dist = (Vector3)a_Grid.GetPosition(m_LookAt) - a_SnakePos;
+				Transform l_Snake = Utility.FindParentWithScript<Snake>(this.transform);
+				GridLogic l_Grid = Utility.FindParentWithScript<GridLogic>(l_Snake.transform).GetComponent<GridLogic>();
+				Vector3 l_SnakePos = (Vector3)l_Grid.GetPosition(l_Snake.gameObject);
+				Vector3 l_Dist = (Vector3)l_Grid.GetPosition(m_LookAt) - l_SnakePos;
 
-				List<Point2DI> a_Shape = IOccupier.GetShape(a_Snake.gameObject);
-				animator.SetLayerWeight(3, Mathf.Min(1, currentWeight2 + Time.deltaTime * m_BlendSpeed));
-				if(a_Shape.Count > 1)
+				List<Point2DI> l_Shape = IOccupier.GetShape(l_Snake.gameObject);
+				animator.SetLayerWeight(3, Mathf.Min(1, currentWeight + Time.deltaTime * m_BlendSpeed));
+				if(l_Shape.Count > 1)
 				{
 					// The second shape cell lies behind the head, so its negation gives the facing
 					// direction; the target offset is rotated into that frame.
-					Vector3 a_ZeroDir = (Vector3)(-a_Shape[1]);
-					Vector3 a_RelDist =  Quaternion.AngleAxis(Mathf.Rad2Deg * Mathf.Atan2(a_ZeroDir.y, a_ZeroDir.x), Vector3.back) * (a_Dist);
-					a_RelDist.Normalize();
+					Vector3 l_ZeroDir = (Vector3)(-l_Shape[1]);
+					Vector3 l_RelDist =  Quaternion.AngleAxis(Mathf.Rad2Deg * Mathf.Atan2(l_ZeroDir.y, l_ZeroDir.x), Vector3.back) * (l_Dist);
+					l_RelDist.Normalize();
 
 					// Atan2 returns -π to π; shifting and wrapping gives 0 to 2π, and the division
 					// below maps that to the clip's normalized time. For example, -π/2 becomes
 					// 0.75.
-					float angle = (Mathf.Atan2(a_RelDist.y, a_RelDist.x) + 2.0f * Mathf.PI) %  (2.0f * Mathf.PI); // 0 - 2Pi
+					float angle = (Mathf.Atan2(l_RelDist.y, l_RelDist.x) + 2.0f * Mathf.PI) %  (2.0f * Mathf.PI); // 0 - 2Pi
 					angle = angle * (1.0f/(2.0f*Mathf.PI)); // 0 - 1
                     float current = stateInfo.normalizedTime;
                     // The clip is one full turn: the target is moved by whole turns to within half a
@@ -144,9 +144,9 @@ public class SnakeHead : MonoBehaviour
 			}
 			else
 			{
-				if(currentWeight2 != 0.0f)
+				if(currentWeight != 0.0f)
 				{
-					animator.SetLayerWeight(3, Mathf.Max(0, currentWeight2 - Time.deltaTime * m_BlendSpeed));
+					animator.SetLayerWeight(3, Mathf.Max(0, currentWeight - Time.deltaTime * m_BlendSpeed));
 				}
 			}
 		}
@@ -183,13 +183,13 @@ public class SnakeHead : MonoBehaviour
 	
 	public void Pose(string a_Anim)
 	{
-		Animator a_Animator = GetComponent<Animator>();
+		Animator l_Animator = GetComponent<Animator>();
 		try
 		{
-			a_Animator.SetFloat("direction", mappings[a_Anim]);
+			l_Animator.SetFloat("direction", mappings[a_Anim]);
             // Normalized time 1 poses the end of the movement clip instead of playing it.
-            a_Animator.Play("MovementState", 4, 1.0f);
-			a_Animator.Update(Time.deltaTime);
+            l_Animator.Play("MovementState", 4, 1.0f);
+			l_Animator.Update(Time.deltaTime);
 		}
 		catch(System.Exception e)
 		{

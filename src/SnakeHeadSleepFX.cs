@@ -36,11 +36,11 @@ public class SnakeHeadSleepFX : MonoBehaviour {
 			// Stop alone lets live particles finish; setting every remaining lifetime to zero
 			// removes them on the next update.
 			ParticleSystem.Particle[] p = new ParticleSystem.Particle[sleepFX.GetComponent<ParticleSystem>().particleCount];
-			int num = sleepFX.GetComponent<ParticleSystem>().GetParticles(p);
+			int particleCount = sleepFX.GetComponent<ParticleSystem>().GetParticles(p);
 			for (int i = 0; i < p.Length; i++) {
 				p[i].remainingLifetime = 0f;
 			}
-			sleepFX.GetComponent<ParticleSystem>().SetParticles(p,num);
+			sleepFX.GetComponent<ParticleSystem>().SetParticles(p,particleCount);
 		}
 	}
 }

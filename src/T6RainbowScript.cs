@@ -21,7 +21,7 @@ public class T6RainbowScript : MonoBehaviour {
 	private float speed = 0.1f;
 	private float spawnSpeed = 1f;
 
-	GameObject[] rainbowPrefabs;
+	GameObject[] rainbowInstances;
 	int curRainbowIndex = 0;
 	float rainbowSpawnTime = 0;
 	float doubleRainbowTimer = 0;
@@ -41,28 +41,27 @@ public class T6RainbowScript : MonoBehaviour {
 		}
 		doubleRainbowSpawnOffset = Random.Range(doubleRainbowSpawnOffsetTime.x, doubleRainbowSpawnOffsetTime.y);
 		rainbowSpawnTime = Random.Range(rainbowSpawnTimerSpan.x,rainbowSpawnTimerSpan.y);
-		rainbowPrefabs = new GameObject[rainbowCount];
+		rainbowInstances = new GameObject[rainbowCount];
 		int i = 0;
 
 		Vector3 instPos = transform.position;
 		Quaternion instRot = transform.rotation;
 		prevRainbowRot = Random.Range(0f,360f);
-		foreach(GameObject rainbow in rainbowPrefabs) {
+		foreach(GameObject rainbow in rainbowInstances) {
 			Vector3 tempInstPos = instPos;
 			// Each copy sits 2 units closer in z so later rainbows draw in front.
 			tempInstPos.z -= (i*2);
-			rainbowPrefabs[i] = (GameObject)Instantiate(rainbowPrefab,tempInstPos,instRot);
+			rainbowInstances[i] = (GameObject)Instantiate(rainbowPrefab,tempInstPos,instRot);
 			// Each new angle is 60 to 200 degrees past the previous one, wrapped to 0 to 360, so
 			// consecutive rainbows never line up.
-			float tempRainbowRot = Random.Range(prevRainbowRot+60f,prevRainbowRot+200f) % 360;
-			prevRainbowRot = tempRainbowRot;
-			rainbowPrefabs[i].transform.localRotation = Quaternion.Euler(0,0,prevRainbowRot);
-			rainbowPrefabs[i].transform.parent = transform;
-			rainbowPrefabs[i].SetActive(false);
+			prevRainbowRot = Random.Range(prevRainbowRot+60f,prevRainbowRot+200f) % 360;
+			rainbowInstances[i].transform.localRotation = Quaternion.Euler(0,0,prevRainbowRot);
+			rainbowInstances[i].transform.parent = transform;
+			rainbowInstances[i].SetActive(false);
 			i++;
 		}
 		// Only the first rainbow is visible at start.
-		rainbowPrefabs[curRainbowIndex].SetActive(true);
+		rainbowInstances[curRainbowIndex].SetActive(true);
 	}
 
 	// Update is called once per frame
@@ -93,7 +92,7 @@ public class T6RainbowScript : MonoBehaviour {
 			}
 		}
 		// Every rainbow rotates, including inactive ones.
-		foreach(GameObject rainbow in rainbowPrefabs) {
+		foreach(GameObject rainbow in rainbowInstances) {
 			Vector3 tempAngle = rainbow.transform.localEulerAngles;
 			tempAngle.z += rainbowRotationSpeed*Time.deltaTime;
 			rainbow.transform.localRotation = Quaternion.Euler(tempAngle);
@@ -117,12 +116,12 @@ public class T6RainbowScript : MonoBehaviour {
 		}
 		float tempRainbowRot = Random.Range(prevRainbowRot+60f,prevRainbowRot+200f) % 360;
 		prevRainbowRot = tempRainbowRot;
-		rainbowPrefabs[curRainbowIndex].transform.localRotation = Quaternion.Euler(0,0,tempRainbowRot);
-		rainbowPrefabs[curRainbowIndex].SetActive(true);
+		rainbowInstances[curRainbowIndex].transform.localRotation = Quaternion.Euler(0,0,tempRainbowRot);
+		rainbowInstances[curRainbowIndex].SetActive(true);
 		// Sets the current scroll speed directly, then also sets it as the target, so the scroller
 		// starts at that speed.
-		rainbowPrefabs[curRainbowIndex].GetComponent<UVScroller>().uScroll = speed;
-		rainbowPrefabs[curRainbowIndex].SendMessage("newSpeedU",speed,SendMessageOptions.DontRequireReceiver);
+		rainbowInstances[curRainbowIndex].GetComponent<UVScroller>().uScroll = speed;
+		rainbowInstances[curRainbowIndex].SendMessage("newSpeedU",speed,SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>
@@ -135,9 +134,9 @@ public class T6RainbowScript : MonoBehaviour {
 		rainbowSpawnTime = Random.Range(rainbowSpawnTimerSpan.x,rainbowSpawnTimerSpan.y);
 		doubleRainbowChancePercent = 50;
 		int i = 0;
-		foreach(GameObject rainbow in rainbowPrefabs) {
+		foreach(GameObject rainbow in rainbowInstances) {
 			speed = 0.35f;
-			rainbowPrefabs[i].SendMessage("newSpeedU", speed, SendMessageOptions.DontRequireReceiver);
+			rainbowInstances[i].SendMessage("newSpeedU", speed, SendMessageOptions.DontRequireReceiver);
 			i++;
 		}
 		hasStarted = true;

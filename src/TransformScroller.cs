@@ -8,12 +8,12 @@ public class TransformScroller : MonoBehaviour
 {
     private void Start()
     {
-        GameObject gameObject = GameObject.Find("GridLogic");
-        if (gameObject != null)
+        GameObject gridLogic = GameObject.Find("GridLogic");
+        if (gridLogic != null)
         {
             // Takes the height of GridLogic's collider centre when that object exists; otherwise
             // the default of 5 stays.
-            this.verticalCenter = gameObject.GetComponent<Collider>().bounds.center.y;
+            this.verticalCenter = gridLogic.GetComponent<Collider>().bounds.center.y;
         }
         this.gridLogicCenter = new Vector3((this.rightBound + this.leftBound) * 0.5f, this.verticalCenter, 0f);
         this.startPos = base.transform.localPosition;

@@ -33,24 +33,24 @@ public class VertexAnimationCache
         // Busy-waits on each download, blocking the calling thread until it is complete.
         while (!metadata.isDone) { }
 
-        MemoryStream memwriter = new MemoryStream(metadata.bytes);
-        BinaryReader rdr = new BinaryReader(memwriter);
+        MemoryStream indexStream = new MemoryStream(metadata.bytes);
+        BinaryReader rdr = new BinaryReader(indexStream);
 
         try
         {
-            while (memwriter.Position != memwriter.Length)
+            while (indexStream.Position != indexStream.Length)
             {
-                string filename2 = rdr.ReadString();
+                string relativePath = rdr.ReadString();
 
                 PointCacheFile pf = new PointCacheFile();
                 try
                 {
-                    WWW fileLoad = new WWW(Application.streamingAssetsPath + filename2);
+                    WWW fileLoad = new WWW(Application.streamingAssetsPath + relativePath);
                     while (!fileLoad.isDone) { }
                     MemoryStream memstream = new MemoryStream(fileLoad.bytes);
                     BinaryReader pc2reader = new BinaryReader(memstream);
                     // Clips are flagged as idle by the substring "Idle" in their path.
-                    pf.m_IsIdle = filename2.Contains("Idle");
+                    pf.m_IsIdle = relativePath.Contains("Idle");
                     // Header fields are read in file order even though only some are kept;
                     // skipping any would misalign later reads.
                     char[] id = pc2reader.ReadChars(12);
@@ -81,11 +81,11 @@ public class VertexAnimationCache
                 catch (System.Exception e)
                 {
                     // A failed clip is not registered.
-                    Utility.Log("Fail: " + e.Message + " @ file: " + filename2);
+                    Utility.Log("Fail: " + e.Message + " @ file: " + relativePath);
                     continue;
                 }
                 
-                string dir = Path.GetDirectoryName(filename2).Replace('\\', '/');
+                string dir = Path.GetDirectoryName(relativePath).Replace('\\', '/');
                 // The key is the clip's directory with "/PC2Files/" removed; the clip name is its
                 // file name without extension.
                 dir = dir.Replace("" + "/PC2Files/", string.Empty);
@@ -95,15 +95,15 @@ public class VertexAnimationCache
                 }
                 // A duplicate clip name in one directory throws, and the outer catch then stops
                 // reading the rest of the index.
-                m_Anims[dir].Add(Path.GetFileNameWithoutExtension(filename2), pf);
+                m_Anims[dir].Add(Path.GetFileNameWithoutExtension(relativePath), pf);
             }
         }
         catch (System.Exception e)
         {
             Utility.Log(e.Message);
         }
-        if (null != memwriter)
-            memwriter.Dispose();
+        if (null != indexStream)
+            indexStream.Dispose();
     }
 
     public static VertexAnimationCache Instance()

@@ -186,9 +186,7 @@ public class VertexVegitationAnim : MonoBehaviour
 	private float CosWave(float scaleIn, float speedIn, float ampIn, float vertPosOffsetIn)
 	{
 		// Subtracting time makes the wave travel toward higher x + y as time advances.
-		var waveSpeed = (-Time.time + vertPosOffsetIn * scaleIn) * speedIn;   
-		float output = Mathf.Cos (waveSpeed) * ampIn;
-
-		return output;
+		var phase = (-Time.time + vertPosOffsetIn * scaleIn) * speedIn;   
+		return Mathf.Cos (phase) * ampIn;
 	}
 }

@@ -39,7 +39,7 @@ public class WMWavesFXScript : MonoBehaviour {
 		waveScale = new Vector3[waveCount];
 		wavePosition = new Vector3[waveCount];
 
-		int wavecountTemp = 0;
+		int waveIndex = 0;
 			
 		for (int i = 0; i < waveObj.Length; i++)
 		{
@@ -49,15 +49,15 @@ public class WMWavesFXScript : MonoBehaviour {
 			if (waveObj[i].name == "WavePrefab")
 			{
                 
-				waveArray[wavecountTemp] = waveObj[i].gameObject;
-				waveScale[wavecountTemp] = waveObj[i].localScale;
-				wavePosition[wavecountTemp] = waveObj[i].localPosition;
+				waveArray[waveIndex] = waveObj[i].gameObject;
+				waveScale[waveIndex] = waveObj[i].localScale;
+				wavePosition[waveIndex] = waveObj[i].localPosition;
 				
 				//shrink the objects by default
-				waveArray[wavecountTemp].transform.localScale = new Vector3(waveScale[wavecountTemp].x, 0, waveScale[wavecountTemp].z);
+				waveArray[waveIndex].transform.localScale = new Vector3(waveScale[waveIndex].x, 0, waveScale[waveIndex].z);
 
 
-				wavecountTemp++;
+				waveIndex++;
 			}
 		}
 
@@ -106,9 +106,9 @@ public class WMWavesFXScript : MonoBehaviour {
 				float animVal = Mathf.PingPong(waveTime[i]*2, 1);
 
 				// Narrows the width by up to 15% at the peak.
-				float newScale = (waveScale[i].x * animVal)*.15f;
+				float widthReduction = (waveScale[i].x * animVal)*.15f;
 
-				waveArray[i].transform.localScale = new Vector3(waveScale[i].x - newScale, waveScale[i].y * animVal, waveScale[i].z);
+				waveArray[i].transform.localScale = new Vector3(waveScale[i].x - widthReduction, waveScale[i].y * animVal, waveScale[i].z);
 
 				//just for fun
 				waveArray[i].transform.localPosition = new Vector3(wavePosition[i].x + waveTime[i]*.5f, wavePosition[i].y, wavePosition[i].z);

@@ -63,16 +63,16 @@ public class WorldMapWind : MonoBehaviour
 		if(snowPS != null && wind > 0)
 		{
 			// One extra slot so the buffer is never zero-length when there are no particles.
-			ParticleSystem.Particle[] ps = new ParticleSystem.Particle[GetComponent<ParticleSystem>().particleCount+1];
-			int particleLength = GetComponent<ParticleSystem>().GetParticles (ps);
+			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[GetComponent<ParticleSystem>().particleCount+1];
+			int particleLength = GetComponent<ParticleSystem>().GetParticles (particles);
 			for (int i = 0; i < particleLength; i++) 
 			{
 				// 0 at birth to 1 at death, so older particles are blown harder.
-				float progress = 1f - ps [i].remainingLifetime / ps [i].startLifetime;
+				float progress = 1f - particles [i].remainingLifetime / particles [i].startLifetime;
 
-				float newWind = wind * Random.Range(0.2f, 0.9f);
+				float particleWind = wind * Random.Range(0.2f, 0.9f);
 
-				newWind *= 	progress;
+				particleWind *= 	progress;
 
 				
 
@@ -80,9 +80,9 @@ public class WorldMapWind : MonoBehaviour
 				                  	Random.Range( particleVelOverTime1.y, particleVelOverTime2.y ),
 				                  	Random.Range( particleVelOverTime1.z, particleVelOverTime2.z )  ) * Time.deltaTime;
 				
-				ps[i].velocity = vel + new Vector3(newWind, newWind*0.2f, 0);
+				particles[i].velocity = vel + new Vector3(particleWind, particleWind*0.2f, 0);
 			}
-			GetComponent<ParticleSystem>().SetParticles (ps, particleLength);
+			GetComponent<ParticleSystem>().SetParticles (particles, particleLength);
 		}
 	}
 }
